@@ -63,8 +63,3 @@ public class BeatingTextMaker : MonoBehaviour {
 		}
 	}
 }
-public enum MakerType
-{
-	Normal,
-	ReplaceChapter,
-};

@@ -1098,7 +1098,7 @@ public class BoardVisualizer : MonoBehaviour {
             for (int y = 0; y < boardDimension.y; y++) {
                 Vector2 pos = new Vector2(x, y);
                 Status tileS = tileData[x, y].tileStatus;
-                if (tileS != Status.INACTIVE) {
+                if (tileS != Status.NA) {
                     GameObject dest = GetCloneObj(pos);
                     // Destroy is deferred, so childCount stays the same during this loop and every
                     // old child is removed.

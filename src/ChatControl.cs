@@ -262,7 +262,7 @@ public class ChatControl : MonoBehaviour {
 
 			RectTransform bgRct = textParent.Find("BG").GetComponent<RectTransform>();
 			Vector2 bgSize = bgRct.sizeDelta;
-			if(dialogBoxType == DialogBoxType.Single){
+			if(dialogBoxType == DialogBoxType.NinePatch){
 				bgSize.y = textHeight + 50f;
 				bgRct.sizeDelta = bgSize;
 			}else if(dialogBoxType == DialogBoxType.TriStage){

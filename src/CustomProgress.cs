@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class CustomProgress : MonoBehaviour {
 	public RectTransform						maskRect						= null;
-	public ProgressTarget						direction						= ProgressTarget.FromLeft;
+	public ProgressTarget						direction						= ProgressTarget.Horizontal;
 	private Vector3								defaultMaskSize;
 	private Vector3								maxSize;
 	private float								value							= 0.0f;

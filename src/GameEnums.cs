@@ -46,3 +46,7 @@ public enum TextType {
 public enum TutorialType {
 	Tutorial=0, ToolTipUpperLeft, ToolTipBottomLeft, ToolTipUpperRight, ToolTipBottomRight
 }
+
+public enum TutorialPlacement {
+	Dialog=0, Tooltip
+}

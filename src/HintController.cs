@@ -93,7 +93,7 @@ public class HintController : MonoBehaviour
         {
             Transform tutorialP;
             int index = 0;
-            if (data.tutorialType == TutorialType.Dialog)
+            if (data.tutorialType == TutorialType.Tutorial)
             {
                 tutorialP = tutorialPrefab[(int)TutorialPlacement.Dialog];
             }

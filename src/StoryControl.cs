@@ -55,7 +55,7 @@ public class StoryControl : MonoBehaviour
         gameManager = sceneChange.GetComponent<GameManager>();
         sceneChanger = sceneChange.GetComponent<SceneChanger>();
         
-        if (storyType == StoryType.OPENING_STORY) {
+        if (storyType == StoryType.Opening) {
             gameManager.openingMovie = true;
         }
         else {
@@ -204,7 +204,7 @@ public class StoryControl : MonoBehaviour
     
     private void FinishWatchScene()
     {
-        if (storyType == StoryType.OPENING_STORY) {
+        if (storyType == StoryType.Opening) {
             gameManager.LoadStageDesign();
             sceneChanger.ChangeToGameplayScene();
         }

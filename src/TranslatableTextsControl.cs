@@ -18,7 +18,7 @@ public class TranslatableTextsControl : MonoBehaviour
 	{
 		// Singular puts the whole asset into the first text. Any other type takes one line of the
 		// asset into this object's own Text, counting lines from 0.
-		if(textType == TextType.Singular)
+		if(textType == TextType.Whole)
 		{
 			Text txt = textObjects [0];
 			txt.text = textTranslation.text;

@@ -206,7 +206,7 @@ public class UpgradeControl : MonoBehaviour {
 			}
 		}
 
-		hintController.SearchHint (HintType.FirstUpgrade);
+		hintController.SearchHint (HintType.FirstUpgrade, string.Empty);
 
 		// Upgrade progress values are percentages, while the bar takes 0..1.
 		resProgress.SetValue(progress/100.0f);

@@ -1,0 +1,9 @@
+// The "MainMenu" scene, as the host builds it.
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Scenes {
+
+	static void BuildMainMenu () {
+	}
+}

@@ -1,0 +1,195 @@
+// Stand-in for Unity's built-in components: AudioSource, legacy Animation, Animator, renderers,
+// Camera, ParticleSystem and Rigidbody2D. No sound, rendering or physics: they keep their values,
+// and audio and animations keep their time.
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine {
+
+	public class AudioSource : Behaviour {
+		public AudioClip clip;
+		public float volume = 1f;
+		public bool mute;
+		public bool loop;
+		public float pitch = 1f;
+		public bool playOnAwake;
+		float endTime = -1f;
+		bool playing;
+
+		internal override void Message (string message) {
+			if (message == "OnEnable" && playOnAwake && clip != null) Play();
+			if (message == "OnDisable") Stop();
+		}
+
+		public void Play () { PlayDelayed(0f); }
+		public void PlayDelayed (float delay) {
+			playing = clip != null;
+			endTime = Time.unscaledTime + delay + (clip != null ? clip.length : 0f);
+		}
+		public void PlayOneShot (AudioClip oneShot, float volumeScale = 1f) {}
+		public void Stop () { playing = false; }
+		public void Pause () { playing = false; }
+		public bool isPlaying { get { return playing && (loop || Time.unscaledTime < endTime); } }
+	}
+
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+	public sealed class AnimationEvent {
+		public float time;
+		public string functionName;
+		public string stringParameter;
+		public int intParameter;
+		public float floatParameter;
+	}
+
+	public class AnimationClip : Object {
+		public float length;
+		public WrapMode wrapMode;
+		public AnimationEvent[] events = new AnimationEvent[0];
+		public bool legacy = true;
+		public void AddEvent (AnimationEvent e) { events = events.Concat(new[] { e }).OrderBy(x => x.time).ToArray(); }
+	}
+
+	public class AnimationState {
+		public AnimationClip clip;
+		public float time;
+		public float speed = 1f;
+		public string name { get { return clip.name; } }
+		public float length { get { return clip.length; } }
+		public float normalizedTime { get { return clip.length > 0f ? time / clip.length : 1f; } set { time = value * clip.length; } }
+	}
+
+	/// Legacy animation: named clips, played one at a time; each clip's events call the named
+	/// method on the object's scripts when the clip's time passes them.
+	public class Animation : Behaviour {
+		public AnimationClip clip;
+		public bool playAutomatically = true;
+		public List<AnimationClip> clips = new List<AnimationClip>();
+		AnimationState current;
+
+		internal override void Message (string message) {
+			if (message == "OnEnable" && playAutomatically && clip != null) Play();
+			if (message == "Update") Advance(Time.deltaTime);
+		}
+
+		public void AddClip (AnimationClip c, string newName) {
+			c.name = newName;
+			clips.RemoveAll(x => x.name == newName);
+			clips.Add(c);
+			if (clip == null) clip = c;
+		}
+
+		public AnimationClip GetClip (string name) { return clips.FirstOrDefault(c => c.name == name); }
+
+		public AnimationState this[string name] {
+			get {
+				AnimationClip c = GetClip(name);
+				if (c == null) return null;
+				if (current != null && current.clip == c) return current;
+				return new AnimationState { clip = c };
+			}
+		}
+
+		public bool Play () { return clip != null && Play(clip.name); }
+		public bool Play (PlayMode mode) { return Play(); }
+		public bool Play (string name, PlayMode mode = PlayMode.StopSameLayer) {
+			AnimationClip c = GetClip(name);
+			if (c == null) {
+				Debug.Log("The animation state " + name + " could not be played because it couldn't be found!");
+				return false;
+			}
+			current = new AnimationState { clip = c };
+			if (c.events.Any(e => e.time <= 0f)) Advance(0f, true);
+			return true;
+		}
+
+		public void Stop () { current = null; }
+		public void Stop (string name) { if (current != null && current.clip.name == name) current = null; }
+		public bool isPlaying { get { return current != null; } }
+		public bool IsPlaying (string name) { return current != null && current.clip.name == name; }
+
+		void Advance (float dt, bool first = false) {
+			AnimationState state = current;
+			if (state == null || !isActiveAndEnabled) return;
+			float from = state.time;
+			state.time += dt * state.speed;
+			foreach (AnimationEvent e in state.clip.events) {
+				bool due = first ? e.time <= 0f : e.time > from && e.time <= state.time;
+				if (due) SendMessage(e.functionName, e.stringParameter ?? (object)null);
+				if (current != state) return;
+			}
+			if (state.time >= state.clip.length && state.clip.wrapMode != WrapMode.Loop && state.clip.wrapMode != WrapMode.ClampForever) {
+				if (current == state) current = null;
+			} else if (state.time >= state.clip.length && state.clip.wrapMode == WrapMode.Loop && state.clip.length > 0f) {
+				state.time -= state.clip.length;
+			}
+		}
+	}
+
+	public class Animator : Behaviour {
+		public readonly List<string> triggers = new List<string>();
+		public void SetTrigger (string name) { triggers.Add(name); }
+		public void ResetTrigger (string name) { triggers.Remove(name); }
+	}
+
+	public class Renderer : Component {
+		public bool enabled = true;
+		public Material material;
+		public int sortingOrder;
+		public string sortingLayerName = "Default";
+	}
+
+	public class SpriteRenderer : Renderer {
+		public Sprite sprite;
+		public Color color = Color.white;
+		public bool flipX, flipY;
+	}
+
+	public static class Graphics {
+		public static void Blit (Texture source, RenderTexture dest, Material mat) {}
+	}
+
+	public class Camera : Behaviour {
+		public float orthographicSize = 5f;
+		public bool orthographic = true;
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		public static Camera main {
+			get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); }
+		}
+	}
+
+	public class ParticleSystem : Component {
+		public struct MinMaxCurve {
+			public float constant;
+			public static implicit operator MinMaxCurve (float value) { return new MinMaxCurve { constant = value }; }
+		}
+		public struct MainModule {
+			internal ParticleSystem system;
+			public MinMaxCurve startSize { get { return system.startSize; } set { system.startSize = value; } }
+		}
+		MinMaxCurve startSize = 1f;
+		public MainModule main { get { return new MainModule { system = this }; } }
+		bool playing;
+		public bool isPlaying { get { return playing; } }
+		public void Play () { playing = true; }
+		public void Stop () { playing = false; }
+		public void Pause () { playing = false; }
+		public void Clear () {}
+		public void Emit (int count) {}
+	}
+
+	public class Collision2D {
+		public GameObject gameObject;
+	}
+
+	public class Rigidbody2D : Component {
+		public Vector2 velocity;
+		public float gravityScale = 1f;
+		public bool simulated = true;
+		public bool isKinematic;
+		public void AddTorque (float torque) {}
+		public void AddForce (Vector2 force) { velocity = new Vector2(velocity.x + force.x, velocity.y + force.y); }
+	}
+}

@@ -1,0 +1,37 @@
+// The base of every test: a fresh world booted by the host, with its own application-data folder.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable {
+
+	protected readonly string AppData = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	protected readonly StringWriter Out = new StringWriter();
+
+	protected GameTest () {
+		Directory.CreateDirectory(AppData);
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
+		Console.SetOut(Out);
+	}
+
+	/// The save folder that GameManager writes to.
+	protected string SaveDir {
+		get { return Directory.GetDirectories(AppData, "*", SearchOption.AllDirectories).First(d => File.Exists(Path.Combine(d, "player.dat"))); }
+	}
+
+	protected static GameManager Manager { get { return GameManager.Instance; } }
+
+	protected void Boot () { Host.Boot(); }
+
+	protected void Run (params string[] lines) { foreach (string l in lines) Host.Execute(l); }
+
+	public void Dispose () {
+		Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+		Assert.Empty(World.Errors);
+		Directory.Delete(AppData, true);
+	}
+}
