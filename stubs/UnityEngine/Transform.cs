@@ -6,7 +6,7 @@ using System.Collections.Generic;
 namespace UnityEngine {
 
 	public class Transform : Component, IEnumerable {
-		internal Transform parentTransform;
+		[System.NonSerialized] internal Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
 		public Vector3 localPosition = Vector3.zero;
 		public Quaternion localRotation = Quaternion.identity;

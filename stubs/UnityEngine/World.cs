@@ -356,6 +356,12 @@ namespace UnityEngine {
 				if (pair.Key is Component c) CopyFields(c, (Component)pair.Value, map);
 			}
 			root.name = source.name + "(Clone)";
+			root.transform.localPosition = source.transform.position;
+			root.transform.localScale = source.transform.lossyScale;
+			if (parent != null && !worldPositionStays) {
+				root.transform.localPosition = source.transform.localPosition;
+				root.transform.localScale = source.transform.localScale;
+			}
 			if (parent != null) {
 				root.transform.parentTransform = parent;
 				parent.children.Add(root.transform);
