@@ -49,15 +49,16 @@ public class MenuTests : GameTest {
 	[Fact]
 	public void SecondCopyQuits () {
 		string exe = LinkHost();
-		Process first = StartHost(exe, "a");
+		Process first = StartHost(exe, "a"), second = null;
 		try {
 			Assert.Equal("Game Not Found", first.StandardOutput.ReadLine());
-			Process second = StartHost(exe, "b");
+			second = StartHost(exe, "b");
 			Assert.True(second.WaitForExit(20000));
 			Assert.Equal("Game Found", second.StandardOutput.ReadLine());
 			Assert.False(first.HasExited);
 		} finally {
 			first.Kill();
+			if (second != null && !second.HasExited) second.Kill();
 		}
 	}
 
@@ -109,10 +110,12 @@ public class MenuTests : GameTest {
 		Assert.All(Sounds, s => Assert.Equal(0.6f, s.volume));
 		Assert.Equal(0.8f, Music.volume);
 		Assert.Equal(full, Screen.fullScreen);
+		Assert.NotNull(GameObject.Find("Options/Hider"));
 		Wait(1f);
 		Assert.Equal(160f, ((RectTransform)GameObject.Find("MusicSlider/MaskInside").transform).sizeDelta.x, 1);
 		Run("send Options HideOption");
 		Assert.Equal(!full, Screen.fullScreen);
+		Assert.Null(GameObject.Find("Options/Hider"));
 		Assert.False(Manager.tutorial);
 
 		RectTransform roll = (RectTransform)GameObject.Find("CreditText").transform;
