@@ -19,6 +19,7 @@ public class MapControl : MonoBehaviour
 	void Start ()
 	{
 		InitVars ();
+		LoadChapter ();
 		InitChapter ();
 	}
 
