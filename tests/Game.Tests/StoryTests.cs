@@ -15,11 +15,6 @@ public class StoryTests : GameTest {
 		Host.Frame();
 	}
 
-	// Frames of game time, as the host's "wait" (see UpgradeTests.Wait).
-	static void Wait (float seconds) {
-		for (float t = 0f; t < seconds - 0.0001f; t += Host.FrameTime) Host.Frame();
-	}
-
 	static string Page () { return GameObject.Find("Texts/Row0/Text").GetComponent<Text>().text; }
 
 	GameData Saved () {
@@ -37,11 +32,11 @@ public class StoryTests : GameTest {
 		Assert.NotNull(GameObject.Find("Images/Story0"));
 		float width = GameObject.Find("Texts/Row0").GetComponent<RectTransform>().sizeDelta.x;
 		Assert.InRange(width, 1f, GameObject.Find("Texts/Row0/Text").GetComponent<Text>().preferredWidth - 1f);
-		Wait(3.3f);
+		Run("wait 3.3");
 		Assert.Equal("Then the storm came, and now it waits for you.", Page());
 		Assert.Equal("Opening2", GameObject.Find("Story/Voice").GetComponent<AudioSource>().clip.name);
 		Assert.Null(GameObject.Find("Images/Story0"));
-		Wait(3.3f);
+		Run("wait 3.3");
 		Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
 		Assert.Contains("[TIME]", Manager.stageText);
 	}

@@ -20,12 +20,6 @@ public class UpgradeTests : GameTest {
 		Host.Frame();
 	}
 
-	/// The host's "wait": frames of game time. Stepped here because under the test runner
-	/// StartupControl sees another process of the same name and asks to quit, which ends Host.Wait.
-	static void Wait (float seconds) {
-		for (float t = 0f; t < seconds - 0.0001f; t += Host.FrameTime) Host.Frame();
-	}
-
 	static string Text (string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
 	GameData Saved () {
@@ -50,10 +44,10 @@ public class UpgradeTests : GameTest {
 		Assert.Equal(new float[] { 2, 0, 0, 0, 0 }, Manager.elements);
 		Assert.Equal(new[] { 18 }, Saved().unlockedChips);
 		Assert.True(Saved().upgrade[0]);
-		Wait(2f);
+		Run("wait 2");
 		Assert.NotNull(GameObject.Find("Layer0/Well"));
 		Assert.Null(GameObject.Find("Layer1/Bakery"));
-		Wait(6.5f);
+		Run("wait 6.5");
 		Assert.Equal("The well is clean again.", Text("Box1/ChatBox/Text"));
 	}
 
@@ -61,7 +55,7 @@ public class UpgradeTests : GameTest {
 	public void LastBuyAnnouncesChapterAndPlayLoadsNextChapter () {
 		ToUpgrade(1, new float[] { 20, 3, 0, 4, 0 }, new[] { true, true, true, false });
 		Run("send UpgradeControl BuyUpgrade 3");
-		Wait(10.5f);
+		Run("wait 10.5");
 		Assert.True(GameObject.Find("UpgradeComplete").GetComponent<Animation>().IsPlaying("ChapterCompleteEnter"));
 		Run("send UpgradeControl PlayPressed");
 		Assert.Equal("Gameplay", SceneManager.GetActiveScene().name);
@@ -73,9 +67,9 @@ public class UpgradeTests : GameTest {
 	public void PlayAfterLastChapterPlaysEndingChatThenEnding () {
 		ToUpgrade(2, new float[5], new[] { true, true, true, true });
 		Run("send UpgradeControl PlayPressed");
-		Wait(1.5f);
+		Run("wait 1.5");
 		Assert.Equal("Everything is rebuilt.", Text("Box1/ChatBox/Text"));
-		Wait(3.5f);
+		Run("wait 3.5");
 		Assert.Equal("Ending", SceneManager.GetActiveScene().name);
 	}
 
@@ -83,7 +77,7 @@ public class UpgradeTests : GameTest {
 	public void ChatTypesLinesWithVoicesAdvancesOnNextAndSkipHandsBack () {
 		ToUpgrade(1, new float[5], new bool[4], titleSeen: false);
 		Assert.Equal("Chapter 1:", Text("ChapterTitle/ChapterText"));
-		Wait(2.75f);
+		Run("wait 2.75");
 		Assert.Equal(new[] { "Speaker A", "Speaker B" }, GameObject.Find("Characters").GetComponentsInChildren<Text>().Select(t => t.text));
 		string typed = Text("Box1/ChatBox/Text");
 		Assert.True(typed.Length > 0 && typed.Length < 37 && "Welcome! The village needs your help.".StartsWith(typed));
@@ -92,7 +86,7 @@ public class UpgradeTests : GameTest {
 		Assert.Equal("Welcome! The village needs your help.", Text("Box1/ChatBox/Text"));
 		Run("click NextBtn", "click NextBtn");
 		Assert.Equal("Match fruit to gather elements.", Text("Box2/ChatBox/Text"));
-		Wait(1.3f);
+		Run("wait 1.3");
 		Assert.StartsWith(Text("Box1/ChatBox/Text"), "Then we can rebuild.");
 		Assert.Equal("Chat3", GameObject.Find("Chat/Voice").GetComponent<AudioSource>().clip.name);
 		Run("click SkipBtn");
