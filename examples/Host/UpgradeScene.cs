@@ -4,9 +4,9 @@ using UnityEngine.UI;
 
 public static partial class Scenes {
 
-	static readonly string[] elementNames = { "Fruit", "Flower", "Elixir", "Stone", "Silk" };
+	static readonly string[] upgradeElementNames = { "Fruit", "Flower", "Elixir", "Stone", "Silk" };
 
-	static AudioClip BlankSound () { return Resources.Load<AudioClip>("Sounds/Blank"); }
+	static AudioClip UpgradeSound () { return Resources.Load<AudioClip>("Sounds/Blank"); }
 
 	static Sprite[] Sprites (int count) {
 		Sprite[] s = new Sprite[count];
@@ -16,8 +16,8 @@ public static partial class Scenes {
 
 	static void BuildUpgrade () {
 		Add<BGMSetter>(Root("UpgradeBGM")).stageBGM = Resources.Load<AudioClip>("BGM/Upgrade");
-		UpgradeLayerControl town = BuildTown();
-		BuildMap();
+		UpgradeLayerControl town = BuildUpgradeTown();
+		BuildUpgradeMap();
 
 		// UpgradeControl's children first, so the HintController and the others start before it.
 		GameObject root = Root("UpgradeControl", true, true);
@@ -32,8 +32,8 @@ public static partial class Scenes {
 		Child(hints, "ElixirPlace");
 		Child(hints, "SpiderPlace");
 		HintController hc = Add<HintController>(hints);
-		hc.tutorialPrefab = new[] { TitledHintPrefab(), SimpleHintPrefab() };
-		hc.hintDatas = HintList(hints.transform);
+		hc.tutorialPrefab = new[] { UpgradeTitledHint(), UpgradeSimpleHint() };
+		hc.hintDatas = UpgradeHints(hints.transform);
 
 		GameObject list = Child(root, "UpgradeList");
 		Anim(list, "UpgradeListXit", "UpgradeListEnter");
@@ -47,11 +47,11 @@ public static partial class Scenes {
 		Label(detail, "Cost", "Cost");
 		GameObject cost = Child(detail, "CostElements");
 		for (int i = 0; i < 5; i++) {
-			GameObject o = Child(owned, elementNames[i]);
-			Label(o, "Element", elementNames[i]);
+			GameObject o = Child(owned, upgradeElementNames[i]);
+			Label(o, "Element", upgradeElementNames[i]);
 			Label(o, "Count");
-			GameObject c = Child(cost, elementNames[i]);
-			Label(c, "Element", elementNames[i]);
+			GameObject c = Child(cost, upgradeElementNames[i]);
+			Label(c, "Element", upgradeElementNames[i]);
 			Anim(Label(c, "Count").gameObject, "NotEnoughElementRedBlink");
 		}
 		Label(detail, "CostNoText", "Not enough elements");
@@ -93,10 +93,10 @@ public static partial class Scenes {
 		GameObject complete = Child(root, "UpgradeComplete");
 		Add<AudioSource>(complete);
 		Anim(complete, false, Clip("ChapterCompleteEnter", 3f), Clip("RestorationCompleteEnter", 3f));
-		Add<ChapterFinishedControl>(complete).chapterFinishedAudio = new[] { BlankSound(), BlankSound() };
+		Add<ChapterFinishedControl>(complete).chapterFinishedAudio = new[] { UpgradeSound(), UpgradeSound() };
 
 		Child(root, "HiderButton", false);
-		ChatControl chat = BuildChat(root);
+		ChatControl chat = BuildUpgradeChat(root);
 
 		GameObject confetti = Child(root, "Confetti");
 		Anim(confetti, "CompleteConfetti2");
@@ -105,11 +105,11 @@ public static partial class Scenes {
 		up.chapterTitleTipe = ChapterTitleType.TextTitle;
 		up.chapterUpgradeType = new[] { LockType.Default, LockType.Default };
 		up.upgradeArguments = new[] { "", "" };
-		up.upgradeImages = Sprites(8);
-		up.upgradeImagesGrey = Sprites(8);
-		up.elementSprites = Sprites(19);
-		up.chapterTitleImage = Sprites(2);
-		up.chapterTitleVoice = new[] { BlankSound(), BlankSound() };
+		up.upgradeImages = UpgradeSprites(8);
+		up.upgradeImagesGrey = UpgradeSprites(8);
+		up.elementSprites = UpgradeSprites(19);
+		up.chapterTitleImage = UpgradeSprites(2);
+		up.chapterTitleVoice = new[] { UpgradeSound(), UpgradeSound() };
 		up.chapterCount = 2;
 		up.upgradeCount = 4;
 		up.upgradeNames = Asset("Texts/UpgradeNames");
@@ -122,7 +122,7 @@ public static partial class Scenes {
 
 	/// The chat: a hider, two speaker slots with their boxes, Next and Skip, and the two
 	/// character prefabs (codes A and B).
-	static ChatControl BuildChat (GameObject parent) {
+	static ChatControl BuildUpgradeChat (GameObject parent) {
 		GameObject chatObj = Child(parent, "Chat");
 		Anim(Child(chatObj, "Hider"), "ChatHiderShow", "ChatHiderHide");
 		GameObject slots = Child(chatObj, "Characters");
@@ -144,16 +144,16 @@ public static partial class Scenes {
 		Add<Button>(skip).onClick.AddListener(chat.FinishingDialog);
 		Add<Button>(next).onClick.AddListener(chat.NextPressed);
 		chat.characterCode = new[] { "A", "B" };
-		chat.characterPrefab = new[] { CharaPrefab("CharaA", "Speaker A"), CharaPrefab("CharaB", "Speaker B") };
+		chat.characterPrefab = new[] { ChatCharaPrefab("CharaA", "Speaker A"), ChatCharaPrefab("CharaB", "Speaker B") };
 		chat.audioTransform = Add<AudioSource>(voice);
 		chat.dialogBoxType = DialogBoxType.NinePatch;
-		chat.dialogBoxes = Sprites(3);
+		chat.dialogBoxes = UpgradeSprites(3);
 		chat.characterParent = slots.transform;
 		return chat;
 	}
 
 	/// A portrait: its animator (fade in/out), a text position (child 1) and the speaker's name.
-	static Transform CharaPrefab (string name, string speaker) {
+	static Transform ChatCharaPrefab (string name, string speaker) {
 		GameObject chara = Prefab(name);
 		Anim(chara, "ChatCharaHide");
 		GameObject body = Child(chara, "Body");
@@ -165,7 +165,7 @@ public static partial class Scenes {
 	}
 
 	/// The town behind the list: one layer per upgrade, whose "Prop" child shows once it is built.
-	static UpgradeLayerControl BuildTown () {
+	static UpgradeLayerControl BuildUpgradeTown () {
 		GameObject town = Root("Town");
 		Add<AudioSource>(Child(town, "SFX"));
 		Child(town, "CirclingEffect");
@@ -179,17 +179,17 @@ public static partial class Scenes {
 			Label(layer, names[i], "built").gameObject.tag = "Prop";
 			UpgradeLayer ul = Add<UpgradeLayer>(layer);
 			ul.upgradeId = i;
-			ul.upgradeSound = BlankSound();
+			ul.upgradeSound = UpgradeSound();
 		}
 		UpgradeLayerControl control = Add<UpgradeLayerControl>(town);
 		control.upgradeCount = 4;
 		control.chapterCount = 2;
-		control.shineAudio = BlankSound();
+		control.shineAudio = UpgradeSound();
 		return control;
 	}
 
 	/// The chapter map: a name and a stamp slot per chapter.
-	static void BuildMap () {
+	static void BuildUpgradeMap () {
 		GameObject map = Root("Map", true, true);
 		GameObject names = Child(map, "Names");
 		GameObject states = Child(map, "States");
@@ -210,7 +210,7 @@ public static partial class Scenes {
 	}
 
 	/// The hints of both HintControllers (ids as in the data notes): all titled pop-ups.
-	static HintData[] HintList (Transform placement) {
+	static HintData[] UpgradeHints (Transform placement) {
 		HintType[] types = { HintType.ChapterStart, HintType.ChapterStart, HintType.Tool, HintType.Tool, HintType.Tool,
 			HintType.Tool, HintType.Tool, HintType.Tool, HintType.Tool, HintType.Tool, HintType.Tool, HintType.FirstUpgrade,
 			HintType.Objective, HintType.UpgradeAffordable, HintType.Elixir, HintType.Disable, HintType.Spider };
@@ -224,7 +224,7 @@ public static partial class Scenes {
 		return hints;
 	}
 
-	static Transform TitledHintPrefab () {
+	static Transform UpgradeTitledHint () {
 		GameObject p = Prefab("HintDialog");
 		Anim(p, "TutorialTitledEnter", "TutorialTitledExit");
 		Add<AudioSource>(Child(p, "Voice"));
@@ -236,7 +236,7 @@ public static partial class Scenes {
 		return p.transform;
 	}
 
-	static Transform SimpleHintPrefab () {
+	static Transform UpgradeSimpleHint () {
 		GameObject p = Prefab("HintTooltip");
 		Label(p, "ContentText");
 		for (int i = 0; i < 4; i++) Child(p, "Arrow" + i);
