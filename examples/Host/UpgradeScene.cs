@@ -8,7 +8,7 @@ public static partial class Scenes {
 
 	static AudioClip UpgradeSound () { return Resources.Load<AudioClip>("Sounds/Blank"); }
 
-	static Sprite[] Sprites (int count) {
+	static Sprite[] UpgradeSprites (int count) {
 		Sprite[] s = new Sprite[count];
 		for (int i = 0; i < count; i++) s[i] = Blank();
 		return s;
