@@ -876,6 +876,8 @@ public class BoardLogic : MonoBehaviour {
 			print ("Build Completed");
 			boardVisualizer.PlayBorderTransition();
 			boardVisualizer.PlayTileAnim();
+			// With no tile layers no tile animation reports, so the board is revealed at once.
+			if (boardVisualizer.GetTileAnimCount() == 0) ReportBuildTile();
 			boardTimer.EnableNoMoveTimeout();
 			boardTimer.StartStageTimer();
 			boardTimer.ResetTileHint();
@@ -2508,15 +2510,12 @@ public class BoardLogic : MonoBehaviour {
 						if (element == 2){
 
 								if (gameManager.unlockedChip.Contains (17)) {
-										// The 1.4 replaces the count rather than multiplying it,
-										// so the bonus element in TriggerShowCompleteWindow adds
-										// 1.4 instead of boardEleVal.
-										chipValueMult = 1.4f;
+										chipValueMult = count * 1.4f;
 								}
 
 						}else if (element == 3) {
 								if (gameManager.unlockedChip.Contains (18)) {
-										chipValueMult = 1.4f;
+										chipValueMult = count * 1.4f;
 								}
 						}
 				}

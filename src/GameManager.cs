@@ -66,6 +66,7 @@ public class GameManager : MonoBehaviour {
         lastgameplayBGMIndex = 0;
         lastLevelIndex = stageIndex;
         availableGameplayAudio = new List<AudioClip>();
+        LoadStageMusics();
         globalBGMPlayer = GetComponentInChildren<AudioSource>();
         globalBGMControl = globalBGMPlayer.GetComponent<BGMControl>();
         SetOptimalScreenSize();

@@ -130,7 +130,7 @@ public static class Host {
 		}
 	}
 
-	/// Prints whether the object is active, and the texts of it and its children.
+	/// Prints whether the object is active, and the texts and sprites of it and its children.
 	public static void Show (string objectName) {
 		GameObject go = World.AllObjects().FirstOrDefault(g => g.name == objectName && g.activeInHierarchy)
 			?? World.AllObjects().FirstOrDefault(g => g.name == objectName);
@@ -141,6 +141,9 @@ public static class Host {
 		Output.WriteLine(objectName + ": " + (go.activeInHierarchy ? "active" : "inactive"));
 		foreach (Text t in go.GetComponentsInChildren<Text>(true)) {
 			if (t.gameObject.activeInHierarchy && t.enabled) Output.WriteLine("  " + t.name + ": " + t.text.Replace("\n", " / "));
+		}
+		foreach (SpriteRenderer r in go.GetComponentsInChildren<SpriteRenderer>()) {
+			if (r.enabled && r.sprite != null) Output.WriteLine("  " + r.name + ": [" + r.sprite.name + "]");
 		}
 	}
 }

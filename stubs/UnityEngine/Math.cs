@@ -291,7 +291,10 @@ namespace UnityEngine {
 	}
 
 	public static class Random {
-		static readonly System.Random rng = new System.Random();
+		static System.Random rng = new System.Random();
+
+		// Seeds the generator: the same seed gives the same numbers.
+		public static void InitState (int seed) { rng = new System.Random(seed); }
 
 		// max is excluded; equal bounds give min.
 		public static int Range (int min, int max) {
