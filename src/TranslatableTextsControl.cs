@@ -16,7 +16,7 @@ public class TranslatableTextsControl : MonoBehaviour
 
 	private void SetTranslatedText()
 	{
-		// Singular puts the whole asset into the first text. Any other type takes one line of the
+		// Whole puts the whole asset into the first text. Any other type takes one line of the
 		// asset into this object's own Text, counting lines from 0.
 		if(textType == TextType.Whole)
 		{

@@ -29,6 +29,7 @@ public static class Host {
 		Scenes.BuildBoot();
 		SceneManager.LoadScene("MainMenu");
 		Frame();
+		Frame();
 	}
 
 	/// Reads input lines until they end or the game quits.
@@ -48,6 +49,7 @@ public static class Host {
 	/// One input line (see shared/DESIGN.md): wait, send, click, key, type, show.
 	public static void Execute (string line) {
 		string[] part = line.Split(new[] { ' ' }, 4);
+		if (part.Length < 2) part = new[] { part[0], "" };
 		switch (part[0]) {
 			case "wait":
 				Wait(float.Parse(part[1], CultureInfo.InvariantCulture));
@@ -62,7 +64,7 @@ public static class Host {
 				Click(part[1]);
 				break;
 			case "type":
-				Type(part[1], line.Substring(line.IndexOf(part[1]) + part[1].Length + 1));
+				Type(part[1], line.Length > 6 + part[1].Length ? line.Substring(6 + part[1].Length) : "");
 				break;
 			case "show":
 				Show(part[1]);

@@ -20,7 +20,7 @@ namespace UnityEngine {
 		/// Exceptions thrown by the scripts, logged as Unity does and kept for the tests.
 		public static readonly List<Exception> Errors = new List<Exception>();
 		public static int FrameCount { get; private set; }
-		public static bool QuitRequested { get; internal set; }
+		public static bool QuitRequested { get; set; }
 		/// Raised when a key is read, so the host can tell what input the scripts look at.
 		public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
 

@@ -25,7 +25,12 @@ public abstract class GameTest : IDisposable {
 
 	protected static GameManager Manager { get { return GameManager.Instance; } }
 
-	protected void Boot () { Host.Boot(); }
+	/// Boots; the test process shares its name with other dotnet processes, so StartupControl's
+	/// "another copy runs" quit is taken back (MenuTests checks it with real copies).
+	protected void Boot () {
+		Host.Boot();
+		World.QuitRequested = false;
+	}
 
 	protected void Run (params string[] lines) { foreach (string l in lines) Host.Execute(l); }
 
