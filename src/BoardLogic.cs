@@ -1329,8 +1329,9 @@ public class BoardLogic : MonoBehaviour {
 		GameObject firstTrans = GetTileChipObj(firstPos);
 		GameObject secondTrans = GetTileChipObj(secondPos);
 
-		firstTrans.name = "Chip"+secondPos.x+"-"+secondPos.y;
-		secondTrans.name = "Chip"+firstPos.x+"-"+firstPos.y;
+		// Swap has already exchanged the objects in tileDatas, so each takes its own cell's name.
+		firstTrans.name = "Chip"+firstPos.x+"-"+firstPos.y;
+		secondTrans.name = "Chip"+secondPos.x+"-"+secondPos.y;
 	}
 
 	void ProcessSwapBackReport(Vector2 tilePos){

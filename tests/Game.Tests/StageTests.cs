@@ -1,0 +1,168 @@
+// J6, J7, J11, J12: stage choice, play, win and lose, through the host's Gameplay scene.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class StageTests : GameTest {
+
+	/// A new player, set up as the menu leaves it, then the stage loaded as GoToNextStage does.
+	void Play (int chapter = 1, int stage = 1, bool relaxed = false) {
+		Random.InitState(7);
+		Boot();
+		Manager.LoadPlayerData(Manager.AddPlayer("TESTER"));
+		Manager.openingMovie = true;
+		Manager.tutorial = false;
+		Manager.relaxed = relaxed;
+		Manager.chapterIndex = chapter;
+		Manager.stageIndex = stage;
+		Manager.LoadStageDesign();
+		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
+		Wait(3f);
+	}
+
+	/// Frames of game time, as the host's "wait" steps them (also while another copy of the
+	/// game runs on this machine, which makes StartupControl ask to quit).
+	static void Wait (float seconds) {
+		for (float t = 0f; t < seconds - 0.0001f; t += Host.FrameTime) Host.Frame();
+	}
+
+	static BoardLogic Logic { get { return BoardLogic.Instance; } }
+
+	static string Text (string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+	/// The chip shown on each cell, read from the chip objects' sprites ("chip3" is chip 3).
+	static int[,] Grid () {
+		int[,] grid = new int[6, 6];
+		foreach (Transform chip in GameObject.Find("Chips").transform) {
+			string[] xy = chip.name.Substring(4).Split('-');
+			grid[int.Parse(xy[0]), int.Parse(xy[1])] = int.Parse(chip.GetComponent<SpriteRenderer>().sprite.name.Substring(4));
+		}
+		return grid;
+	}
+
+	static bool HasLine (int[,] g) {
+		for (int x = 0; x < 6; x++) {
+			for (int y = 0; y < 6; y++) {
+				if (x < 4 && g[x, y] == g[x + 1, y] && g[x, y] == g[x + 2, y]) return true;
+				if (y < 4 && g[x, y] == g[x, y + 1] && g[x, y] == g[x, y + 2]) return true;
+			}
+		}
+		return false;
+	}
+
+	/// Clicks the first pair of neighbours that makes (or, with line false, doesn't make) a line.
+	void Swap (bool line = true) {
+		for (int y = 0; y < 6; y++) {
+			for (int x = 0; x < 6; x++) {
+				Vector2 p = new Vector2(x, y);
+				int[,] g = Grid();
+				if (x < 5 && Logic.HasRightSwapPossibleMove(p) == line && (line || g[x, y] != g[x + 1, y])) {
+					Run("click Button" + x + "-" + y, "click Button" + (x + 1) + "-" + y);
+					return;
+				}
+				if (y < 5 && line && Logic.HasDownSwapPossibleMove(p)) {
+					Run("click Button" + x + "-" + y, "click Button" + x + "-" + (y + 1));
+					return;
+				}
+			}
+		}
+		Assert.Fail("no swap found");
+	}
+
+	void Settle () {
+		for (int i = 0; i < 300 && !Logic.AllowShuffle(); i++) Host.Frame();
+		Wait(0.5f);
+	}
+
+	[Fact]
+	public void StageChoiceFollowsStageChapterAndEnding () {
+		Play();
+		Manager.stageIndex = 2;
+		Manager.LoadStageDesign();
+		Assert.Contains("[GOALID]53,1", Manager.stageText);
+		Manager.stageIndex = 3;
+		Manager.LoadStageDesign();
+		Assert.Contains("[GOALID]0\n", Manager.stageText);
+		Manager.upgrade = new[] { true, true, true, true };
+		Manager.LoadStageDesign();
+		Assert.Equal(2, Manager.chapterIndex);
+		Assert.Equal(1, Manager.stageIndex);
+		Assert.Contains("[BUBBLE]", Manager.stageText);
+		Manager.upgrade = new[] { true, true, true, true };
+		Manager.endingMovie = true;
+		Manager.LoadStageDesign();
+		Assert.True(Manager.gameFinished);
+		Assert.Equal(1, Manager.chapterIndex);
+		Assert.Contains("[GOALID]0\n", Manager.stageText);
+	}
+
+	[Fact]
+	public void SwapsMatchScoreRefillAndSwapBack () {
+		Play();
+		Assert.Equal("1", Text("Level/Chapter"));
+		Assert.Equal("6", Text("Goal0/Text"));
+		Assert.Equal(36, GameObject.Find("Chips").transform.childCount);
+		Assert.False(HasLine(Grid()));
+
+		Swap();
+		Settle();
+		Assert.True(int.Parse(Text("AllScore")) >= 9);
+		Assert.True(int.Parse(Text("Elemen0/Count")) >= 3);
+		Assert.Equal(36, GameObject.Find("Chips").transform.childCount);
+		Assert.False(HasLine(Grid()));
+
+		int[,] before = Grid();
+		string score = Text("AllScore");
+		Swap(false);
+		Settle();
+		Assert.Equal(before, Grid());
+		Assert.Equal(score, Text("AllScore"));
+	}
+
+	[Fact]
+	public void GoalsMetShowCompleteWindowSaveAndGoToUpgrade () {
+		Play(relaxed: true);
+		for (int i = 0; i < 60 && GameObject.Find("Goal0/Done") == null; i++) {
+			Swap();
+			Settle();
+		}
+		Wait(6f);
+		Assert.Equal(2, Manager.stageIndex);
+		Assert.Equal("5", Text("CompleteWindow/Bonus"));
+		Assert.Equal(((int)Manager.score).ToString(), Text("CompleteWindow/Score"));
+		string[] time = Text("CompleteWindow/Time").Split(':');
+		int seconds = int.Parse(time[0]) * 60 + int.Parse(time[1]);
+		Assert.Equal(seconds < 24 ? 3 : seconds < 39 ? 2 : 1, GameObject.Find("CompleteWindow/Star").GetComponentsInChildren<Text>().Length);
+		Assert.Contains("TESTER - " + (int)Manager.score, Manager.LoadHighscores());
+		float fruit = Manager.elements[0];
+		Assert.True(Manager.LoadPlayerData("TESTER"));
+		Assert.Equal(2, Manager.stageIndex);
+		Assert.Equal(fruit, Manager.elements[0]);
+
+		Run("click CompleteOK");
+		Assert.Equal("Upgrade", SceneManager.GetActiveScene().name);
+	}
+
+	[Fact]
+	public void TimeUpShowsReplayAndRestartsRelaxedHasNoCountdown () {
+		Play();
+		Wait(68f);
+		Assert.Contains("Board Time is Up!!", Out.ToString());
+		Assert.True(GameObject.Find("Replay").transform.Find("Hider").gameObject.activeSelf);
+		Assert.Equal("Time Up", Text("Replay/Window/Title"));
+		Run("click ReplayYes");
+		Wait(3f);
+		Assert.Equal(36, GameObject.Find("Chips").transform.childCount);
+		Assert.False(GameObject.Find("Replay").transform.Find("Hider").gameObject.activeSelf);
+
+		Play(relaxed: true);
+		Wait(70f);
+		Assert.DoesNotContain("Board Time is Up!!", Out.ToString().Split("Build Completed").Last());
+		Swap();
+		Settle();
+		Assert.True(int.Parse(Text("AllScore")) > 0);
+	}
+}
