@@ -119,8 +119,8 @@ public static partial class Scenes {
 		Anim(bottom, "GameplayEndingBottom");
 		GameObject menu = Child(board, "Menu");
 		MenuControl menuControl = Add<MenuControl>(menu);
-		menuControl.Hider = Child(menu, "Hider", false).transform;
-		GameObject menuWindow = Child(menu, "Window");
+		menuControl.Hider = Child(menu, "MenuHider", false).transform;
+		GameObject menuWindow = Child(menu, "MenuWindow");
 		Anim(menuWindow, "GameplayMenuAppear", "GameplayMenuDisappear");
 		menuControl.Window = menuWindow.transform;
 		Label(menuWindow, "Title", "Paused");

@@ -20,13 +20,7 @@ public class StageTests : GameTest {
 		Manager.stageIndex = stage;
 		Manager.LoadStageDesign();
 		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
-		Wait(3f);
-	}
-
-	/// Frames of game time, as the host's "wait" steps them (also while another copy of the
-	/// game runs on this machine, which makes StartupControl ask to quit).
-	static void Wait (float seconds) {
-		for (float t = 0f; t < seconds - 0.0001f; t += Host.FrameTime) Host.Frame();
+		Run("wait 4");
 	}
 
 	static BoardLogic Logic { get { return BoardLogic.Instance; } }
@@ -74,7 +68,7 @@ public class StageTests : GameTest {
 
 	void Settle () {
 		for (int i = 0; i < 300 && !Logic.AllowShuffle(); i++) Host.Frame();
-		Wait(0.5f);
+		Run("wait 0.5");
 	}
 
 	[Fact]
@@ -91,6 +85,10 @@ public class StageTests : GameTest {
 		Assert.Equal(2, Manager.chapterIndex);
 		Assert.Equal(1, Manager.stageIndex);
 		Assert.Contains("[BUBBLE]", Manager.stageText);
+		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
+		Run("wait 4");
+		Assert.Equal("2", Text("Level/Chapter"));
+		Assert.Equal("1", Text("Goal0/Text"));
 		Manager.upgrade = new[] { true, true, true, true };
 		Manager.endingMovie = true;
 		Manager.LoadStageDesign();
@@ -105,6 +103,7 @@ public class StageTests : GameTest {
 		Assert.Equal("1", Text("Level/Chapter"));
 		Assert.Equal("6", Text("Goal0/Text"));
 		Assert.Equal(36, GameObject.Find("Chips").transform.childCount);
+		Assert.Null(GameObject.Find("CloneBoard"));
 		Assert.False(HasLine(Grid()));
 
 		Swap();
@@ -129,7 +128,7 @@ public class StageTests : GameTest {
 			Swap();
 			Settle();
 		}
-		Wait(6f);
+		Run("wait 6");
 		Assert.Equal(2, Manager.stageIndex);
 		Assert.Equal("5", Text("CompleteWindow/Bonus"));
 		Assert.Equal(((int)Manager.score).ToString(), Text("CompleteWindow/Score"));
@@ -149,20 +148,33 @@ public class StageTests : GameTest {
 	[Fact]
 	public void TimeUpShowsReplayAndRestartsRelaxedHasNoCountdown () {
 		Play();
-		Wait(68f);
+		Run("wait 68");
 		Assert.Contains("Board Time is Up!!", Out.ToString());
 		Assert.True(GameObject.Find("Replay").transform.Find("Hider").gameObject.activeSelf);
 		Assert.Equal("Time Up", Text("Replay/Window/Title"));
-		Run("click ReplayYes");
-		Wait(3f);
+		Run("click ReplayYes", "wait 3");
 		Assert.Equal(36, GameObject.Find("Chips").transform.childCount);
 		Assert.False(GameObject.Find("Replay").transform.Find("Hider").gameObject.activeSelf);
 
 		Play(relaxed: true);
-		Wait(70f);
+		Run("wait 70");
 		Assert.DoesNotContain("Board Time is Up!!", Out.ToString().Split("Build Completed").Last());
 		Swap();
 		Settle();
 		Assert.True(int.Parse(Text("AllScore")) > 0);
+	}
+
+	[Fact]
+	public void UnlockedRichStoneMultipliesTheCountByOnePointFour () {
+		Random.InitState(7);
+		Boot();
+		Manager.LoadPlayerData(Manager.AddPlayer("TESTER"));
+		Manager.tutorial = false;
+		Manager.unlockedChip.AddRange(new[] { 17, 18 });
+		Manager.stageIndex = 2;
+		Manager.LoadStageDesign();
+		Run("send SceneChanger ChangeToGameplayScene", "wait 4", "send Board TriggerShowCompleteWindow");
+		Assert.Equal(0f, Manager.elements[2]);
+		Assert.Equal(2.8f, Manager.elements[3], 3);
 	}
 }
