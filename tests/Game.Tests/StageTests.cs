@@ -1,5 +1,4 @@
 // J6, J7, J11, J12: stage choice, play, win and lose, through the host's Gameplay scene.
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,13 +8,14 @@ using Xunit;
 public class StageTests : GameTest {
 
 	/// A new player, set up as the menu leaves it, then the stage loaded as GoToNextStage does.
-	void Play (int chapter = 1, int stage = 1, bool relaxed = false) {
+	void Play (int chapter = 1, int stage = 1, bool relaxed = false, params int[] unlockedChips) {
 		Random.InitState(7);
 		Boot();
 		Manager.LoadPlayerData(Manager.AddPlayer("TESTER"));
 		Manager.openingMovie = true;
 		Manager.tutorial = false;
 		Manager.relaxed = relaxed;
+		Manager.unlockedChip.AddRange(unlockedChips);
 		Manager.chapterIndex = chapter;
 		Manager.stageIndex = stage;
 		Manager.LoadStageDesign();
@@ -49,10 +49,10 @@ public class StageTests : GameTest {
 
 	/// Clicks the first pair of neighbours that makes (or, with line false, doesn't make) a line.
 	void Swap (bool line = true) {
+		int[,] g = Grid();
 		for (int y = 0; y < 6; y++) {
 			for (int x = 0; x < 6; x++) {
 				Vector2 p = new Vector2(x, y);
-				int[,] g = Grid();
 				if (x < 5 && Logic.HasRightSwapPossibleMove(p) == line && (line || g[x, y] != g[x + 1, y])) {
 					Run("click Button" + x + "-" + y, "click Button" + (x + 1) + "-" + y);
 					return;
@@ -166,14 +166,8 @@ public class StageTests : GameTest {
 
 	[Fact]
 	public void UnlockedRichStoneMultipliesTheCountByOnePointFour () {
-		Random.InitState(7);
-		Boot();
-		Manager.LoadPlayerData(Manager.AddPlayer("TESTER"));
-		Manager.tutorial = false;
-		Manager.unlockedChip.AddRange(new[] { 17, 18 });
-		Manager.stageIndex = 2;
-		Manager.LoadStageDesign();
-		Run("send SceneChanger ChangeToGameplayScene", "wait 4", "send Board TriggerShowCompleteWindow");
+		Play(1, 2, false, 17, 18);
+		Run("send Board TriggerShowCompleteWindow");
 		Assert.Equal(0f, Manager.elements[2]);
 		Assert.Equal(2.8f, Manager.elements[3], 3);
 	}
