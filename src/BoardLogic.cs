@@ -876,6 +876,8 @@ public class BoardLogic : MonoBehaviour {
 			print ("Build Completed");
 			boardVisualizer.PlayBorderTransition();
 			boardVisualizer.PlayTileAnim();
+			// With no tile layers no tile animation reports, so the board is revealed at once.
+			if (boardVisualizer.GetTileAnimCount() == 0) ReportBuildTile();
 			boardTimer.EnableNoMoveTimeout();
 			boardTimer.StartStageTimer();
 			boardTimer.ResetTileHint();
@@ -1327,8 +1329,9 @@ public class BoardLogic : MonoBehaviour {
 		GameObject firstTrans = GetTileChipObj(firstPos);
 		GameObject secondTrans = GetTileChipObj(secondPos);
 
-		firstTrans.name = "Chip"+secondPos.x+"-"+secondPos.y;
-		secondTrans.name = "Chip"+firstPos.x+"-"+firstPos.y;
+		// Swap has already exchanged the objects in tileDatas, so each takes its own cell's name.
+		firstTrans.name = "Chip"+firstPos.x+"-"+firstPos.y;
+		secondTrans.name = "Chip"+secondPos.x+"-"+secondPos.y;
 	}
 
 	void ProcessSwapBackReport(Vector2 tilePos){
@@ -2508,15 +2511,12 @@ public class BoardLogic : MonoBehaviour {
 						if (element == 2){
 
 								if (gameManager.unlockedChip.Contains (17)) {
-										// The 1.4 replaces the count rather than multiplying it,
-										// so the bonus element in TriggerShowCompleteWindow adds
-										// 1.4 instead of boardEleVal.
-										chipValueMult = 1.4f;
+										chipValueMult = count * 1.4f;
 								}
 
 						}else if (element == 3) {
 								if (gameManager.unlockedChip.Contains (18)) {
-										chipValueMult = 1.4f;
+										chipValueMult = count * 1.4f;
 								}
 						}
 				}
