@@ -108,13 +108,14 @@ public static class Host {
 		return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
 	}
 
-	/// The pointer pressed on an object: its EventTrigger's PointerDown, or its Button or Toggle.
+	/// The pointer moved onto an object and pressed: its EventTrigger's PointerEnter and PointerDown, or its Button or Toggle.
 	public static void Click (string objectName) {
 		GameObject go = Active(objectName);
 		if (go == null) return;
 		PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
 		EventTrigger trigger = go.GetComponent<EventTrigger>();
 		if (trigger != null) {
+			trigger.Raise(EventTriggerType.PointerEnter, data);
 			trigger.Raise(EventTriggerType.PointerDown, data);
 		} else {
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
