@@ -263,6 +263,7 @@ public static partial class Scenes {
 		GpButton(window, "CompleteOK", logic.CompleteWindowOKPressed);
 		GpButton(replayWindow, "ReplayYes", logic.ResetGame);
 		GpButton(replayWindow, "ReplayNo", menuControl.ToMainMenuPressed);
+		ScreenGameplay(board);
 	}
 
 	static Sprite[] GpSprites (string name, int count) {

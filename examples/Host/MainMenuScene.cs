@@ -68,6 +68,7 @@ public static partial class Scenes {
 		GameObject rows = Child(scores, "Rows");
 		for (int i = 1; i <= 5; i++) Label(rows, "Row" + i);
 		Add<HighScoreShower>(scores).displayer = rows.transform;
+		ScreenMenu(menu);
 	}
 
 	/// A Text showing one line of Texts/GameTexts.

@@ -40,5 +40,6 @@ public static partial class Scenes {
 			Add<Image>(image);
 			story.images[i] = image.transform;
 		}
+		ScreenStory(cam, root);
 	}
 }

@@ -118,6 +118,7 @@ public static partial class Scenes {
 		up.upgradeUnlocked = Asset("Texts/UpgradeUnlocked");
 		up.upgradeLayerControl = town;
 		up.confettiAnimation = confetti.GetComponent<Animation>();
+		ScreenUpgrade(town.gameObject, chat);
 	}
 
 	/// The chat: a hider, two speaker slots with their boxes, Next and Skip, and the two

@@ -42,6 +42,7 @@ namespace UnityEngine {
 		public string stringParameter;
 		public int intParameter;
 		public float floatParameter;
+		public Object objectReferenceParameter;
 	}
 
 	public class AnimationClip : Object {
@@ -117,7 +118,7 @@ namespace UnityEngine {
 			state.time += dt * state.speed;
 			foreach (AnimationEvent e in state.clip.events) {
 				bool due = first ? e.time <= 0f : e.time > from && e.time <= state.time;
-				if (due) SendMessage(e.functionName, e.stringParameter ?? (object)null);
+				if (due) SendMessage(e.functionName, (object)e.objectReferenceParameter ?? e.stringParameter);
 				if (current != state) return;
 			}
 			if (state.time >= state.clip.length && state.clip.wrapMode != WrapMode.Loop && state.clip.wrapMode != WrapMode.ClampForever) {

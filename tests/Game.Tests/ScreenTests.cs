@@ -1,0 +1,116 @@
+// J20: the screen helpers, placed by ScreenHelpers.cs, through the host's scenes.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class ScreenTests : GameTest {
+
+	static GameObject Find (string path) { return GameObject.Find(path); }
+
+	static T Get<T> (string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
+
+	void To (string scene, int chapter = 1, int stage = 1, bool[] bought = null, bool titleSeen = true) {
+		Random.InitState(7);
+		Boot();
+		Manager.LoadPlayerData(Manager.AddPlayer("TOM"));
+		Manager.tutorial = false;
+		Manager.chapterIndex = chapter;
+		Manager.stageIndex = stage;
+		Manager.upgrade = bought ?? new bool[4];
+		Manager.chapterVoice = titleSeen;
+		SceneChanger changer = Find("SceneChanger").GetComponent<SceneChanger>();
+		if (scene == "Gameplay") {
+			Manager.LoadStageDesign();
+			changer.ChangeToGameplayScene();
+		} else if (scene == "Upgrade") {
+			changer.ChangeToUpgradeScene();
+		} else if (scene == "Opening") {
+			changer.ChangeToOpeningScene();
+		}
+		Host.Frame();
+		Host.Frame();
+	}
+
+	[Fact]
+	public void MenuTextsComeFromAssetsAndCheckFollowsLabel () {
+		To("MainMenu");
+		Assert.Equal("Play", Get<Text>("PlayLabel").text);
+		Assert.Equal("Relaxed Mode", Get<Text>("RelaxedToggle/Label").text);
+		Assert.Equal(Resources.Load<TextAsset>("Texts/Credits").text, Get<Text>("CreditText").text);
+		Assert.Equal(Get<Text>("RelaxedToggle/Label").preferredWidth, Get<RectTransform>("RelaxedToggle/Check").anchoredPosition3D.x);
+	}
+
+	[Fact]
+	public void F5ShowsAndHidesFrameCounter () {
+		To("MainMenu");
+		Assert.Null(Find("FPSCounter"));
+		Run("key F5");
+		Assert.Equal("FPS: 29", Get<Text>("FPSCounter/FPSText").text);
+		Run("key F5");
+		Assert.Null(Find("FPSCounter"));
+	}
+
+	[Fact]
+	public void CameraSizeFollowsScreenAndStoryZooms () {
+		try {
+			Screen.width = 1280;
+			Screen.height = 1024;
+			To("MainMenu");
+			Assert.Equal(7.61f, Get<Camera>("Main Camera").orthographicSize, 2);
+			To("Opening");
+			Assert.Contains("Screen Size : (1280.0, 1024.0, 1.0)", Out.ToString());
+			Camera cam = Get<Camera>("Main Camera");
+			Assert.InRange(cam.orthographicSize, 5.3f, 5.4f);
+			Run("wait 2.1");
+			Assert.Equal(4.5f, cam.orthographicSize, 1);
+		} finally {
+			Screen.width = 1280;
+			Screen.height = 720;
+		}
+	}
+
+	[Fact]
+	public void BeatingTitlesAreBuiltLetterByLetterWithTheChapter () {
+		To("Gameplay", 2);
+		Transform title = Find("Texts/ChapterTitle").transform;
+		Assert.Equal("CHAPTER 2", string.Concat(title.Cast<Transform>().Select(t => t.GetComponent<Text>().text)));
+		Assert.Equal("C", title.GetChild(0).Find("Shadow").GetComponent<Text>().text);
+		float[] x = title.Cast<Transform>().Select(t => ((RectTransform)t).anchoredPosition3D.x).ToArray();
+		Assert.Equal(0f, x[0] + x[8] + 7f, 3);
+		Assert.True(title.GetChild(0).GetComponent<Animation>().IsPlaying("TextBeat"));
+		Assert.False(title.GetChild(2).GetComponent<Animation>().isPlaying);
+		Host.Wait(0.2f);
+		Assert.True(title.GetChild(2).GetComponent<Animation>().IsPlaying("TextBeat"));
+
+		Transform letters = Find("StageCompleteText").transform.Find("Letters");
+		Assert.False(letters.gameObject.activeSelf);
+		Assert.Equal("STAGECLEAR", string.Concat(letters.Cast<Transform>().Select(t => t.GetComponent<Image>().sprite.name.Substring(6))));
+		Assert.Equal(-175f, ((RectTransform)letters.GetChild(0)).anchoredPosition3D.x);
+		Assert.Equal(35f, ((RectTransform)letters.GetChild(5)).anchoredPosition3D.x);
+	}
+
+	[Fact]
+	public void TownWalkersWaterAndChatCharactersMove () {
+		To("Upgrade", bought: new[] { true, false, false, false }, titleSeen: false);
+		RectTransform walker = Get<RectTransform>("Smalls/Walker");
+		RectTransform hull = Get<RectTransform>("Boat/Hull");
+		Host.Wait(3f);
+		Assert.InRange(walker.anchoredPosition3D.x, 4f, 12f);
+		Assert.Equal(180f, walker.localRotation.eulerAngles.y, 1);
+		Assert.InRange(hull.anchoredPosition3D.x, 10f, 20f);
+		Assert.True(Get<Animation>("Water/Wave").IsPlaying("WaterWave"));
+		Assert.StartsWith("water", Get<SpriteRenderer>("Water/Wave").sprite.name);
+		Transform chara = Find("Characters/Slot1").transform.GetChild(0);
+		Assert.True(chara.Find("Idle").GetComponent<Animation>().IsPlaying("ChatCharaIdle"));
+		Host.Wait(2.5f);
+		Assert.Equal(new Vector3(16f, 0f, 0f), walker.anchoredPosition3D);
+		Assert.Equal(new Vector3(30f, 15f, 0f), hull.anchoredPosition3D);
+		float z = chara.Find("Body").localRotation.eulerAngles.z;
+		Assert.InRange(z > 180f ? z - 360f : z, -0.26f, 0.26f);
+		Assert.NotEqual(0f, z);
+		Host.Wait(5f);
+		Assert.Equal(Vector3.zero, hull.anchoredPosition3D);
+	}
+}
