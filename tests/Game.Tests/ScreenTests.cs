@@ -54,6 +54,7 @@ public class ScreenTests : GameTest {
 
 	[Fact]
 	public void CameraSizeFollowsScreenAndStoryZooms () {
+		int width = Screen.width, height = Screen.height;
 		try {
 			Screen.width = 1280;
 			Screen.height = 1024;
@@ -66,8 +67,8 @@ public class ScreenTests : GameTest {
 			Run("wait 2.1");
 			Assert.Equal(4.5f, cam.orthographicSize, 1);
 		} finally {
-			Screen.width = 1280;
-			Screen.height = 720;
+			Screen.width = width;
+			Screen.height = height;
 		}
 	}
 
@@ -101,7 +102,6 @@ public class ScreenTests : GameTest {
 		Assert.Equal(180f, walker.localRotation.eulerAngles.y, 1);
 		Assert.InRange(hull.anchoredPosition3D.x, 10f, 20f);
 		Assert.True(Get<Animation>("Water/Wave").IsPlaying("WaterWave"));
-		Assert.StartsWith("water", Get<SpriteRenderer>("Water/Wave").sprite.name);
 		Transform chara = Find("Characters/Slot1").transform.GetChild(0);
 		Assert.True(chara.Find("Idle").GetComponent<Animation>().IsPlaying("ChatCharaIdle"));
 		Host.Wait(2.5f);
@@ -112,5 +112,78 @@ public class ScreenTests : GameTest {
 		Assert.NotEqual(0f, z);
 		Host.Wait(5f);
 		Assert.Equal(Vector3.zero, hull.anchoredPosition3D);
+	}
+
+	[Fact]
+	public void TubeBubblesRiseShineSweepsAndTileHintSpins () {
+		To("Gameplay", 1, 2);
+		Transform timer = Find("StageTimer").transform;
+		Host.Wait(1.5f);
+		Transform bubble = timer.Cast<Transform>().First(t => t.name == "TubeBubble");
+		Assert.Equal(timer.Find("Wave").GetSiblingIndex() + 1, bubble.GetSiblingIndex());
+		float y = bubble.localPosition.y;
+		Host.Frame();
+		Assert.InRange(bubble.localPosition.y - y, 2f, 4f);
+		Host.Wait(3f);
+		Assert.All(Find("Shines").transform.Cast<Transform>().Select(t => t.GetComponent<SpriteRenderer>()), r => {
+			Assert.Equal("shine1", r.sprite.name);
+			Assert.Equal(Color.clear, r.color);
+		});
+		Host.Wait(6.5f);
+		Assert.True(bubble == null);
+		Host.Wait(2.2f);
+		Transform spun = Find("Tiles").transform.Cast<Transform>().Single(t => t.localScale.x > 1.1f);
+		Assert.NotEqual(0f, spun.localRotation.eulerAngles.z);
+		Host.Wait(1f);
+		Assert.Equal(Vector3.one, spun.localScale);
+		Assert.Equal(0f, spun.localRotation.eulerAngles.z);
+	}
+
+	[Fact]
+	public void MovieLineFlickersOverTheStory () {
+		To("Opening");
+		Image line = Get<Image>("MovieLine");
+		Animation anim = line.GetComponent<Animation>();
+		var xs = new System.Collections.Generic.HashSet<float>();
+		string plays = "";
+		for (int i = 0; i < 150; i++) {
+			Host.Frame();
+			xs.Add(line.transform.localPosition.x);
+			Assert.InRange(line.transform.localPosition.x, 0f, Screen.width / 2f);
+			Assert.Contains(line.sprite.name, new[] { "line0", "line1" });
+			if (!plays.EndsWith(anim.isPlaying ? "P" : "S")) plays += anim.isPlaying ? "P" : "S";
+		}
+		Assert.True(xs.Count >= 5);
+		Assert.StartsWith("PSP", plays);
+	}
+
+	[Fact]
+	public void SmallHelpersDoTheirOneThing () {
+		To("Upgrade");
+		Assert.NotNull(Find("FPS"));
+		Assert.Null(Find("FPSCounter"));
+		SpriteRenderer wave = Get<SpriteRenderer>("Water/Wave");
+		Host.Wait(1.2f);
+		string sprite = wave.sprite.name;
+		Host.Wait(0.5f);
+		Assert.Equal(new[] { "water0", "water1" }, new[] { sprite, wave.sprite.name }.OrderBy(n => n));
+		Manager.elements[0] = 12;
+		Run("send UpgradeControl BuyUpgrade 0", "wait 1.2");
+		Assert.Contains("Trigger Circle Particles", Out.ToString());
+		Assert.Null(Find("CirclingEffect"));
+
+		Run("send UpgradeControl PlayPressed");
+		Host.Wait(15f);
+		Assert.Equal(36, Find("BoardObject/Particles").transform.childCount);
+		Transform hinted = Find("Chips").transform.Cast<Transform>().First(c => c.Find("Inside").GetComponent<Animation>().IsPlaying("MatchHintRight") || c.Find("Inside").GetComponent<Animation>().IsPlaying("MatchHintDown"));
+		string[] xy = hinted.name.Substring(4).Split('-');
+		bool right = hinted.Find("Inside").GetComponent<Animation>().IsPlaying("MatchHintRight");
+		Run("click Button" + xy[0] + "-" + xy[1], "click Button" + (int.Parse(xy[0]) + (right ? 1 : 0)) + "-" + (int.Parse(xy[1]) + (right ? 0 : 1)));
+		Host.Wait(0.6f);
+		GameObject trail = World.AllObjects().First(g => g.name == "TrailParticle(Clone)");
+		Transform chip = trail.transform.parent;
+		Host.Wait(0.9f);
+		Assert.True(trail == null);
+		Assert.True(chip != null);
 	}
 }
