@@ -79,7 +79,7 @@ public class ScreenTests : GameTest {
 		Assert.Equal("CHAPTER 2", string.Concat(title.Cast<Transform>().Select(t => t.GetComponent<Text>().text)));
 		Assert.Equal("C", title.GetChild(0).Find("Shadow").GetComponent<Text>().text);
 		float[] x = title.Cast<Transform>().Select(t => ((RectTransform)t).anchoredPosition3D.x).ToArray();
-		Assert.Equal(0f, x[0] + x[8] + 7f, 3);
+		Assert.Equal(-x[0], 2 * x[8] - x[7], 3);
 		Assert.True(title.GetChild(0).GetComponent<Animation>().IsPlaying("TextBeat"));
 		Assert.False(title.GetChild(2).GetComponent<Animation>().isPlaying);
 		Host.Wait(0.2f);
