@@ -211,7 +211,7 @@ public static partial class Scenes {
 		vis.borderPrefab = GpBorderPrefab();
 		vis.shinePrefab = GpShinePrefab();
 		vis.potionEffectPrefab = GpElixirPrefab();
-		vis.matchEffectPrefab = GpParticlePrefab("MatchParticle");
+		vis.matchEffectPrefab = GpParticlePrefab("MatchParticle", false);
 		vis.matchXPrefab = GpMatchPrefab();
 		vis.matchBonusPrefab = GpBonusPrefab();
 		GameObject missile = Prefab("Missile");
@@ -298,10 +298,12 @@ public static partial class Scenes {
 		trigger.triggers.Add(entry);
 	}
 
-	static Transform GpParticlePrefab (string name) {
+	/// A particle effect; the board keeps one match particle per cell and plays it at every match,
+	/// so that one doesn't destroy itself as the trail does.
+	static Transform GpParticlePrefab (string name, bool destroysItself = true) {
 		GameObject p = Prefab(name);
 		Add<ParticleSystem>(p);
-		Add<DestroyObj>(p).timer = 1f;
+		if (destroysItself) Add<DestroyObj>(p).timer = 1f;
 		return p.transform;
 	}
 

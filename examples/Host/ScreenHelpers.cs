@@ -36,9 +36,6 @@ public static partial class Scenes {
 	/// and bubbles rising in the timer's tube up to its wave (none once the tube is empty).
 	static void ScreenGameplay (GameObject board) {
 		ScreenCamera();
-		// The board keeps one match particle per cell ("Par x-y") and plays it at every match, so
-		// that one must not destroy itself as the trail and bonus effects do.
-		Object.DestroyImmediate(board.GetComponent<BoardVisualizer>().matchEffectPrefab.GetComponent<DestroyObj>());
 		Transform texts = board.transform.Find("Texts");
 		TextAsset titles = Asset("Texts/BeatingTitles");
 		GameObject letter = Prefab("BeatingLetter");

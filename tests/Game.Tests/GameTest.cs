@@ -16,6 +16,7 @@ public abstract class GameTest : IDisposable {
 		Directory.CreateDirectory(AppData);
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
 		Console.SetOut(Out);
+		Screen.SetResolution(1280, 720, false);
 	}
 
 	/// The save folder that GameManager writes to.

@@ -61,7 +61,7 @@ public class ScreenTests : GameTest {
 			To("MainMenu");
 			Assert.Equal(7.61f, Get<Camera>("Main Camera").orthographicSize, 2);
 			To("Opening");
-			Assert.Contains("Screen Size : (1280.0, 1024.0, 1.0)", Out.ToString());
+			Assert.Contains("Screen Size : (1920.0, 1080.0, 1.0)", Out.ToString());
 			Camera cam = Get<Camera>("Main Camera");
 			Assert.InRange(cam.orthographicSize, 5.3f, 5.4f);
 			Run("wait 2.1");
