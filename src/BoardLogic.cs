@@ -828,8 +828,9 @@ public class BoardLogic : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Chains and NA cells stop a drop. Cells in any other status, including moving ones, let chips
-	/// pass.
+	/// Chains, NA cells and cells still being matched stop a drop (a matched chip must not be
+	/// dragged down before its own erase). Cells in any other status, including moving ones, let
+	/// chips pass.
 	/// </summary>
 	bool TileDroppable(Vector2 pos){
 		int chain = GetTileChain (pos);
@@ -839,7 +840,7 @@ public class BoardLogic : MonoBehaviour {
 			return false;
 		}
 		
-		if (stat == Status.NA){
+		if (stat == Status.NA || stat == Status.MATCHING){
 			return false;
 		}
 		

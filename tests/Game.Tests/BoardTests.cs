@@ -1,0 +1,148 @@
+// J8, J9, J10, J13, J14, J19: obstacles, spiders, tools, hints, pause and cheats on the host's Gameplay scene.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+
+public class BoardTests : GameTest {
+
+	/// A level of our own, as a CustomStage file holds it: 6x6, every cell playable.
+	static string Level (string chips, string goals, string counts, string tile = null, string chain = null,
+		string elixir = null, string extra = "") {
+		string zero = new string('0', 36);
+		return "[BACKGROUND]" + new string('2', 36) + "\n[TILE]" + (tile ?? zero) + "\n[CHAIN]" + (chain ?? zero)
+			+ "\n[ELIXIR]" + (elixir ?? zero) + "\n[TIME]90\n[CHIPS]" + chips + "\n[GOALID]" + goals
+			+ "\n[GOALCOUNT]" + counts + extra + "\n[MAXMANA]60\n[BONUS]0:1";
+	}
+
+	/// A new player on the given stage text, loaded as the menu's custom stage does.
+	void Play (string level, bool tutorial = false, int seed = 7, int chapter = 1, bool relaxed = false) {
+		Random.InitState(seed);
+		Boot();
+		Manager.LoadPlayerData(Manager.AddPlayer("TESTER"));
+		Manager.chapterIndex = chapter;
+		Manager.openingMovie = true;
+		Manager.tutorial = tutorial;
+		Manager.relaxed = relaxed;
+		Manager.stageIndex = 4;
+		Manager.stageText = level;
+		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
+		Wait(3f);
+	}
+
+	static void Wait (float seconds) {
+		for (float t = 0f; t < seconds - 0.0001f; t += Host.FrameTime) Host.Frame();
+	}
+
+	static BoardLogic Logic { get { return BoardLogic.Instance; } }
+
+	static string Text (string path) { return GameObject.Find(path).GetComponent<Text>().text; }
+
+	void Settle () {
+		for (int i = 0; i < 300 && !Logic.AllowShuffle(); i++) Host.Frame();
+		Wait(0.5f);
+	}
+
+	/// Clicks the first pair of neighbours that makes a line, from the bottom row up.
+	bool Swap () {
+		for (int y = 5; y >= 0; y--) {
+			for (int x = 0; x < 6; x++) {
+				Vector2 p = new Vector2(x, y);
+				if (x < 5 && Logic.HasRightSwapPossibleMove(p)) {
+					Run("click Button" + x + "-" + y, "click Button" + (x + 1) + "-" + y);
+					return true;
+				}
+				if (y < 5 && Logic.HasDownSwapPossibleMove(p)) {
+					Run("click Button" + x + "-" + y, "click Button" + x + "-" + (y + 1));
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+
+
+
+	/// The cell of a chip that shows a bubble, or null.
+	static string BubbleCell () {
+		Transform chip = GameObject.Find("Chips").transform.Cast<Transform>().FirstOrDefault(c => c.Find("Bubble").gameObject.activeSelf);
+		return chip == null ? null : chip.name.Substring(4);
+	}
+
+
+	static string WebCell () {
+		Transform chip = GameObject.Find("Chips").transform.Cast<Transform>().FirstOrDefault(c => c.Find("Web") != null);
+		return chip == null ? null : chip.name.Substring(4);
+	}
+
+
+	static int Count (string container) { return GameObject.Find(container).transform.childCount; }
+
+	static GameObject Chip (string cell) { return GameObject.Find("Chips").transform.Find("Chip" + cell).gameObject; }
+
+	[Fact]
+	public void ChainsTilesElixirAndBubble () {
+		// Tile layers everywhere, chains across row 1, an elixir above the bottom row, a bubble after each combo of 3.
+		Play(Level("0,1,2", "53,16", "36,1", tile: new string('1', 36), chain: "000000111111" + new string('0', 24),
+			elixir: new string('0', 26) + "1" + new string('0', 9), extra: "\n[BUBBLE]3:100:1"), relaxed: true);
+		Assert.Equal(6, Count("Chains"));
+		string popped = null;
+		for (int i = 0; i < 40 && (popped == null || GameObject.Find("Goal1/Done") == null); i++) {
+			string bubble = BubbleCell();
+			if (bubble != null && popped == null) {
+				Run("click Button" + bubble);
+				Wait(0.5f);
+				Assert.False(Chip(bubble).transform.Find("Bubble").gameObject.activeSelf);
+				Assert.True(Chip(bubble).GetComponent<SpriteRenderer>().enabled);
+				popped = bubble;
+			} else {
+				Assert.True(Swap());
+			}
+			Settle();
+		}
+		Assert.NotNull(popped);
+		Assert.NotNull(GameObject.Find("Goal1/Done"));
+		Assert.Equal("1", Text("Elemen2/Count"));
+		Assert.True(Count("Chains") < 6);
+		int tiles = Count("Tiles");
+		Assert.True(tiles < 36);
+		Assert.Equal(tiles.ToString(), Text("Goal0/Text"));
+		Wait(4f);
+		Assert.Equal((36 - tiles).ToString(), Text("Elemen3/Count"));
+	}
+
+	[Fact]
+	public void SpiderWebsLeavesAndDiesInShuffle () {
+		Play(Level("0,1,2,3", "0,1", "99,99", extra: "\n[SPIDER]3:1:1:3").Replace("[MAXMANA]60", "[MAXMANA]3"), relaxed: true);
+		Swap();
+		Settle();
+		for (int i = 0; i < 60 && WebCell() == null; i++) Wait(0.5f);
+		string web = WebCell();
+		Assert.NotNull(web);
+		Run("click Button" + web);
+		Assert.False(Chip(web).GetComponent<Animation>().IsPlaying("chipsway"));
+		Wait(4f);
+		Assert.Contains("Has Max Web", Out.ToString());
+		Assert.Equal(8f, Object.FindObjectOfType<SpiderController>().transform.position.x);
+
+		Run("click Tool0", "click Button" + web);
+		Settle();
+		Assert.Null(WebCell());
+
+		// The web freed, the next combo brings a spider back; a shuffle kills it for one silk.
+		Swap();
+		Settle();
+		Wait(3f);
+		SpiderController spider = Object.FindObjectsOfType<SpiderController>().Single(s => s.transform.position.x < 8f);
+		int silk = int.Parse(Text("Elemen4/Count"));
+		Run("click Tool8");
+		Wait(4f);
+		Assert.True(spider == null);
+		Assert.Equal((silk + 1).ToString(), Text("Elemen4/Count"));
+		Assert.Contains("All Shuffled is Finished", Out.ToString());
+	}
+}
