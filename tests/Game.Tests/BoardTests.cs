@@ -145,4 +145,40 @@ public class BoardTests : GameTest {
 		Assert.Equal((silk + 1).ToString(), Text("Elemen4/Count"));
 		Assert.Contains("All Shuffled is Finished", Out.ToString());
 	}
+
+	static string ToolSprite (int tool) {
+		return GameObject.Find("Tool" + tool).transform.Find("Content").GetComponent<Image>().sprite.name;
+	}
+
+	[Fact]
+	public void ToolsUnlockByStageCostManaAndStrike () {
+		Play(Level("0,1,2", "0,1", "99,99").Replace("[MAXMANA]60", "[MAXMANA]6"), relaxed: true);
+		Assert.Equal("toolOff0", ToolSprite(0));
+		for (int i = 0; i < 10 && ToolSprite(7) == "toolOff7"; i++) {
+			Swap();
+			Settle();
+		}
+		Assert.Equal("toolOn0", ToolSprite(0));
+		Assert.Equal("toolOff3", ToolSprite(3));
+
+		int fruit = int.Parse(Text("Elemen0/Count"));
+		Run("click Tool0");
+		Assert.NotNull(GameObject.Find("ToolCursor"));
+		Run("click Button2-2");
+		Assert.Null(GameObject.Find("ToolCursor"));
+		Wait(1f);
+		Settle();
+		Assert.Contains("Reporting Erase (2.0, 2.0)", Out.ToString());
+		Assert.True(int.Parse(Text("Elemen0/Count")) > fruit);
+
+		for (int i = 0; i < 10 && ToolSprite(7) == "toolOff7"; i++) {
+			Swap();
+			Settle();
+		}
+		Run("click Tool7");
+		Assert.Equal("toolOff7", ToolSprite(7));
+		Assert.Equal(5, Count("Missiles"));
+		Wait(3f);
+		Assert.Equal(0, Count("Missiles"));
+	}
 }
