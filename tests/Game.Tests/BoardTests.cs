@@ -39,6 +39,11 @@ public class BoardTests : GameTest {
 
 	static BoardLogic Logic { get { return BoardLogic.Instance; } }
 
+	/// The countdown shown by the timer's wave (it falls with the time left).
+	static float Clock () { return ((RectTransform)GameObject.Find("StageTimer").transform.Find("Wave")).anchoredPosition3D.y; }
+
+	static bool Shown (string path) { return GameObject.Find("Board").transform.Find(path).gameObject.activeSelf; }
+
 	static string Text (string path) { return GameObject.Find(path).GetComponent<Text>().text; }
 
 	void Settle () {
@@ -180,5 +185,37 @@ public class BoardTests : GameTest {
 		Assert.Equal(5, Count("Missiles"));
 		Wait(3f);
 		Assert.Equal(0, Count("Missiles"));
+	}
+
+	[Fact]
+	public void SpacePausesEscapeOpensMenuResumeAndMainMenu () {
+		Play(Level("0,1,2", "0", "99"));
+		float clock = Clock();
+		Wait(2f);
+		Assert.True(Clock() < clock);
+
+		Run("key Space");
+		Assert.True(Shown("Pause"));
+		clock = Clock();
+		Wait(3f);
+		Assert.Equal(clock, Clock());
+		Run("key Space");
+		Assert.False(Shown("Pause"));
+		Wait(2f);
+		Assert.True(Clock() < clock);
+
+		Run("key Escape");
+		Assert.True(Shown("Menu/Hider"));
+		clock = Clock();
+		Wait(3f);
+		Assert.Equal(clock, Clock());
+		Run("click Resume");
+		Assert.False(Shown("Menu/Hider"));
+		Wait(2f);
+		Assert.True(Clock() < clock);
+		Run("key Space");
+		Assert.True(Shown("Pause"));
+		Run("key Space", "key Escape", "click MainMenu");
+		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 	}
 }
