@@ -218,4 +218,33 @@ public class BoardTests : GameTest {
 		Run("key Space", "key Escape", "click MainMenu");
 		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
 	}
+
+	[Fact]
+	public void CheatKeysWorkOnlyWithCheatFile () {
+		string level = Level("0,1,2", "0,1", "50,50");
+		Play(level);
+		Run("key F3", "key F6", "key F2");
+		Assert.Equal("toolOff0", ToolSprite(0));
+		Assert.Equal("50", Text("Goal0/Text"));
+
+		string cwd = System.Environment.CurrentDirectory;
+		File.WriteAllText(Path.Combine(AppData, "Cheat.txt"), "");
+		System.Environment.CurrentDirectory = AppData;
+		try {
+			Play(level);
+		} finally {
+			System.Environment.CurrentDirectory = cwd;
+		}
+		Run("key F3");
+		Assert.Equal("toolOn0", ToolSprite(0));
+		Assert.Equal("toolOff3", ToolSprite(3));
+		Run("key F6");
+		Assert.Equal("toolOn3", ToolSprite(3));
+		Run("key F2");
+		Assert.NotNull(GameObject.Find("Goal0/Done"));
+		Assert.NotNull(GameObject.Find("Goal1/Done"));
+		Wait(6f);
+		Assert.Equal(5, Manager.stageIndex);
+		Assert.True(GameObject.Find("CompleteWindow").transform.Find("Star").GetComponentsInChildren<Text>().Length == 3);
+	}
 }
