@@ -37,6 +37,15 @@ public class BoardTests : GameTest {
 		for (float t = 0f; t < seconds - 0.0001f; t += Host.FrameTime) Host.Frame();
 	}
 
+	/// Steps frames for up to the given time until the condition holds.
+	static bool Within (float seconds, System.Func<bool> condition) {
+		for (float t = 0f; t < seconds; t += Host.FrameTime) {
+			if (condition()) return true;
+			Host.Frame();
+		}
+		return condition();
+	}
+
 	static BoardLogic Logic { get { return BoardLogic.Instance; } }
 
 	/// The countdown shown by the timer's wave (it falls with the time left).
@@ -246,5 +255,43 @@ public class BoardTests : GameTest {
 		Wait(6f);
 		Assert.Equal(5, Manager.stageIndex);
 		Assert.True(GameObject.Find("CompleteWindow").transform.Find("Star").GetComponentsInChildren<Text>().Length == 3);
+	}
+
+	[Fact]
+	public void TutorialsShowOncePerPlayerIdleHintsWithoutThem () {
+		// Tile layers everywhere and one elixir: the chapter pop-up, then the elixir tooltip.
+		string level = Level("0,1,2", "53", "1", tile: new string('1', 36), elixir: new string('0', 26) + "1" + new string('0', 9));
+		Play(level, tutorial: true);
+		Assert.Equal("Chapter 1", Text("TitledHint(Clone)/TitleText"));
+		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
+		float clock = Clock();
+		Wait(2f);
+		Assert.Equal(clock, Clock());
+		Run("click HintOK");
+		Wait(1f);
+		Assert.Null(GameObject.Find("TitledHint(Clone)"));
+		Assert.Equal("Bring the elixir to the bottom.", Text("TooltipHint(Clone)/ContentText"));
+		Run("click TooltipOK");
+		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
+		Swap();
+		Wait(8f);
+		Assert.True(Manager.LoadPlayerData("TESTER"));
+		Assert.Contains(0, Manager.displayedHint);
+		Assert.Contains(14, Manager.displayedHint);
+
+		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
+		Wait(3f);
+		Assert.Null(GameObject.Find("TitledHint(Clone)"));
+		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
+
+		// Tutorials off: no pop-up; idle play brings the tile hint (10 s) and the match hint (12 s).
+		Play(level);
+		Assert.Null(GameObject.Find("TitledHint(Clone)"));
+		Assert.True(Within(11f, () => GameObject.Find("Tiles").transform.Cast<Transform>().Any(t => t.localScale.x > 1f)));
+		string[] cues = { "MatchHintUp", "MatchHintDown", "MatchHintLeft", "MatchHintRight" };
+		Assert.True(Within(3f, () => GameObject.Find("Chips").transform.Cast<Transform>().Count(c => c.Find("Inside").gameObject.activeSelf
+			&& cues.Any(c.Find("Inside").GetComponent<Animation>().IsPlaying)) == 2));
+		Assert.Null(GameObject.Find("TitledHint(Clone)"));
+		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
 	}
 }
