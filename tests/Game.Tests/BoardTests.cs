@@ -294,4 +294,17 @@ public class BoardTests : GameTest {
 		Assert.Null(GameObject.Find("TitledHint(Clone)"));
 		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
 	}
+
+
+	[Fact]
+	public void StuckBoardShufflesItselfAndSaysSo () {
+		// One row of two fruits; this seed fills it with no move left.
+		Play(Level("0,1", "0", "99").Replace("[BACKGROUND]" + new string('2', 36), "[BACKGROUND]" + new string('0', 30) + "222222"), seed: 4);
+		Assert.False(Enumerable.Range(0, 5).Any(x => Logic.HasRightSwapPossibleMove(new Vector2(x, 5))));
+		Animation texts = GameObject.Find("Board/Texts").GetComponent<Animation>();
+		Assert.True(Within(6f, () => texts.IsPlaying("NoMovesTextEnter")));
+		Wait(3f);
+		Assert.Contains("Finish Shuffle", Out.ToString());
+		Assert.True(Enumerable.Range(0, 5).Any(x => Logic.HasRightSwapPossibleMove(new Vector2(x, 5))));
+	}
 }
