@@ -24,7 +24,6 @@ public static class Host {
 	/// A fresh world: the boot object of the first scene, then the main menu.
 	public static void Boot () {
 		World.Reset();
-		hovered = null;
 		Application.dataPath = Path.Combine(Environment.CurrentDirectory, "Program_Data");
 		SceneManager.sceneLoaded += (scene, mode) => Scenes.Build(scene.name);
 		Scenes.BuildBoot();
@@ -109,22 +108,14 @@ public static class Host {
 		return System.Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
 	}
 
-	static GameObject hovered;
-
-	/// The pointer pressed on an object: its EventTrigger's PointerDown, or its Button or Toggle.
+	/// The pointer moved onto an object and pressed: its EventTrigger's PointerEnter and PointerDown, or its Button or Toggle.
 	public static void Click (string objectName) {
 		GameObject go = Active(objectName);
 		if (go == null) return;
 		PointerEventData data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
 		EventTrigger trigger = go.GetComponent<EventTrigger>();
-		// The pointer first moves onto the object: it leaves the last one and enters this one.
-		if (hovered != go) {
-			EventTrigger left = hovered == null ? null : hovered.GetComponent<EventTrigger>();
-			if (left != null) left.Raise(EventTriggerType.PointerExit, data);
-			hovered = go;
-			if (trigger != null) trigger.Raise(EventTriggerType.PointerEnter, data);
-		}
 		if (trigger != null) {
+			trigger.Raise(EventTriggerType.PointerEnter, data);
 			trigger.Raise(EventTriggerType.PointerDown, data);
 		} else {
 			ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
