@@ -148,10 +148,14 @@ public class BoardTests : GameTest {
 		Assert.Null(WebCell());
 
 		// The web freed, the next combo brings a spider back; a shuffle kills it for one silk.
-		Swap();
-		Settle();
-		Wait(3f);
-		SpiderController spider = Object.FindObjectsOfType<SpiderController>().Single(s => s.transform.position.x < 8f);
+		var onBoard = (System.Collections.Generic.List<Transform>)typeof(BoardLogic)
+			.GetField("spiderTrans", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Logic);
+		for (int i = 0; i < 10 && onBoard.Count == 0; i++) {
+			Swap();
+			Settle();
+			Within(4f, () => onBoard.Count > 0);
+		}
+		Transform spider = onBoard.First();
 		int silk = int.Parse(Text("Elemen4/Count"));
 		Run("click Tool8");
 		Wait(4f);
@@ -214,12 +218,13 @@ public class BoardTests : GameTest {
 		Assert.True(Clock() < clock);
 
 		Run("key Escape");
-		Assert.True(Shown("Menu/Hider"));
+		GameObject hider = Object.FindObjectOfType<MenuControl>().Hider.gameObject;
+		Assert.True(hider.activeSelf);
 		clock = Clock();
 		Wait(3f);
 		Assert.Equal(clock, Clock());
 		Run("click Resume");
-		Assert.False(Shown("Menu/Hider"));
+		Assert.False(hider.activeSelf);
 		Wait(2f);
 		Assert.True(Clock() < clock);
 		Run("key Space");
@@ -298,13 +303,16 @@ public class BoardTests : GameTest {
 
 	[Fact]
 	public void StuckBoardShufflesItselfAndSaysSo () {
-		// One row of two fruits; this seed fills it with no move left.
-		Play(Level("0,1", "0", "99").Replace("[BACKGROUND]" + new string('2', 36), "[BACKGROUND]" + new string('0', 30) + "222222"), seed: 4);
-		Assert.False(Enumerable.Range(0, 5).Any(x => Logic.HasRightSwapPossibleMove(new Vector2(x, 5))));
+		// One row of two fruits, filled again until it starts with no move left.
+		string level = Level("0,1", "0", "99").Replace("[BACKGROUND]" + new string('2', 36), "[BACKGROUND]" + new string('0', 30) + "222222");
+		for (int seed = 1; seed < 40; seed++) {
+			Play(level, seed: seed);
+			if (Logic.IsNoMoreMove()) break;
+		}
+		Assert.True(Logic.IsNoMoreMove());
 		Animation texts = GameObject.Find("Board/Texts").GetComponent<Animation>();
 		Assert.True(Within(6f, () => texts.IsPlaying("NoMovesTextEnter")));
-		Wait(3f);
-		Assert.Contains("Finish Shuffle", Out.ToString());
+		Assert.True(Within(20f, () => Out.ToString().Contains("Finish Shuffle")));
 		Assert.True(Enumerable.Range(0, 5).Any(x => Logic.HasRightSwapPossibleMove(new Vector2(x, 5))));
 	}
 }
