@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
 
 public class BoardTests : GameTest {
 
@@ -19,11 +18,10 @@ public class BoardTests : GameTest {
 	}
 
 	/// A new player on the given stage text, loaded as the menu's custom stage does.
-	void Play (string level, bool tutorial = false, int seed = 7, int chapter = 1, bool relaxed = false) {
+	void Play (string level, bool tutorial = false, int seed = 7, bool relaxed = false) {
 		Random.InitState(seed);
 		Boot();
 		Manager.LoadPlayerData(Manager.AddPlayer("TESTER"));
-		Manager.chapterIndex = chapter;
 		Manager.openingMovie = true;
 		Manager.tutorial = tutorial;
 		Manager.relaxed = relaxed;
@@ -78,21 +76,16 @@ public class BoardTests : GameTest {
 		return false;
 	}
 
-
-
-
 	/// The cell of a chip that shows a bubble, or null.
 	static string BubbleCell () {
 		Transform chip = GameObject.Find("Chips").transform.Cast<Transform>().FirstOrDefault(c => c.Find("Bubble").gameObject.activeSelf);
 		return chip == null ? null : chip.name.Substring(4);
 	}
 
-
 	static string WebCell () {
 		Transform chip = GameObject.Find("Chips").transform.Cast<Transform>().FirstOrDefault(c => c.Find("Web") != null);
 		return chip == null ? null : chip.name.Substring(4);
 	}
-
 
 	static int Count (string container) { return GameObject.Find(container).transform.childCount; }
 
@@ -299,7 +292,6 @@ public class BoardTests : GameTest {
 		Assert.Null(GameObject.Find("TitledHint(Clone)"));
 		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
 	}
-
 
 	[Fact]
 	public void StuckBoardShufflesItselfAndSaysSo () {
