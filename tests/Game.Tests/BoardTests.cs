@@ -253,6 +253,9 @@ public class BoardTests : GameTest {
 		Wait(6f);
 		Assert.Equal(5, Manager.stageIndex);
 		Assert.True(GameObject.Find("CompleteWindow").transform.Find("Star").GetComponentsInChildren<Text>().Length == 3);
+		Run("click CompleteOK", "key F4");
+		Assert.Equal("Upgrade", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.All(Manager.elements, e => Assert.True(e >= 9999));
 	}
 
 	[Fact]
