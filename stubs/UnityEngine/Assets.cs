@@ -23,12 +23,9 @@ namespace UnityEngine {
 		public int width, height;
 	}
 
-	public class Texture2D : Texture {}
-
 	public class RenderTexture : Texture {}
 
 	public class Sprite : Object {
-		public Texture2D texture = new Texture2D();
 		public Rect rect;
 		public Vector4 border;
 		public Bounds bounds { get { return new Bounds(Vector3.zero, new Vector3(rect.width / 100f, rect.height / 100f, 0f)); } }
@@ -43,7 +40,6 @@ namespace UnityEngine {
 		public Shader shader;
 		public Color color = Color.white;
 		public Material (Shader shader) { this.shader = shader; }
-		public void SetFloat (string name, float value) {}
 	}
 
 	public class ResourceRequest : AsyncOperation {

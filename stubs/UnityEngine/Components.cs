@@ -12,12 +12,10 @@ namespace UnityEngine {
 		public bool mute;
 		public bool loop;
 		public float pitch = 1f;
-		public bool playOnAwake;
 		float endTime = -1f;
 		bool playing;
 
 		internal override void Message (string message) {
-			if (message == "OnEnable" && playOnAwake && clip != null) Play();
 			if (message == "OnDisable") Stop();
 		}
 
@@ -26,7 +24,6 @@ namespace UnityEngine {
 			playing = clip != null;
 			endTime = Time.unscaledTime + delay + (clip != null ? clip.length : 0f);
 		}
-		public void PlayOneShot (AudioClip oneShot, float volumeScale = 1f) {}
 		public void Stop () { playing = false; }
 		public void Pause () { playing = false; }
 		public bool isPlaying { get { return playing && (loop || Time.unscaledTime < endTime); } }
@@ -40,8 +37,6 @@ namespace UnityEngine {
 		public float time;
 		public string functionName;
 		public string stringParameter;
-		public int intParameter;
-		public float floatParameter;
 		public Object objectReferenceParameter;
 	}
 
@@ -49,17 +44,12 @@ namespace UnityEngine {
 		public float length;
 		public WrapMode wrapMode;
 		public AnimationEvent[] events = new AnimationEvent[0];
-		public bool legacy = true;
 		public void AddEvent (AnimationEvent e) { events = events.Concat(new[] { e }).OrderBy(x => x.time).ToArray(); }
 	}
 
-	public class AnimationState {
+	class AnimationState {
 		public AnimationClip clip;
 		public float time;
-		public float speed = 1f;
-		public string name { get { return clip.name; } }
-		public float length { get { return clip.length; } }
-		public float normalizedTime { get { return clip.length > 0f ? time / clip.length : 1f; } set { time = value * clip.length; } }
 	}
 
 	/// Legacy animation: named clips, played one at a time; each clip's events call the named
@@ -84,17 +74,7 @@ namespace UnityEngine {
 
 		public AnimationClip GetClip (string name) { return clips.FirstOrDefault(c => c.name == name); }
 
-		public AnimationState this[string name] {
-			get {
-				AnimationClip c = GetClip(name);
-				if (c == null) return null;
-				if (current != null && current.clip == c) return current;
-				return new AnimationState { clip = c };
-			}
-		}
-
 		public bool Play () { return clip != null && Play(clip.name); }
-		public bool Play (PlayMode mode) { return Play(); }
 		public bool Play (string name, PlayMode mode = PlayMode.StopSameLayer) {
 			AnimationClip c = GetClip(name);
 			if (c == null) {
@@ -115,7 +95,7 @@ namespace UnityEngine {
 			AnimationState state = current;
 			if (state == null || !isActiveAndEnabled) return;
 			float from = state.time;
-			state.time += dt * state.speed;
+			state.time += dt;
 			foreach (AnimationEvent e in state.clip.events) {
 				bool due = first ? e.time <= 0f : e.time > from && e.time <= state.time;
 				if (due) SendMessage(e.functionName, (object)e.objectReferenceParameter ?? e.stringParameter);
@@ -132,20 +112,17 @@ namespace UnityEngine {
 	public class Animator : Behaviour {
 		public readonly List<string> triggers = new List<string>();
 		public void SetTrigger (string name) { triggers.Add(name); }
-		public void ResetTrigger (string name) { triggers.Remove(name); }
 	}
 
 	public class Renderer : Component {
 		public bool enabled = true;
 		public Material material;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 	}
 
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 
 	public static class Graphics {
@@ -154,8 +131,6 @@ namespace UnityEngine {
 
 	public class Camera : Behaviour {
 		public float orthographicSize = 5f;
-		public bool orthographic = true;
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public static Camera main {
 			get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); }
 		}
@@ -178,7 +153,6 @@ namespace UnityEngine {
 		public void Stop () { playing = false; }
 		public void Pause () { playing = false; }
 		public void Clear () {}
-		public void Emit (int count) {}
 	}
 
 	public class Collision2D {
@@ -187,9 +161,7 @@ namespace UnityEngine {
 
 	public class Rigidbody2D : Component {
 		public Vector2 velocity;
-		public float gravityScale = 1f;
 		public bool simulated = true;
-		public bool isKinematic;
 		public void AddTorque (float torque) {}
 		public void AddForce (Vector2 force) { velocity = new Vector2(velocity.x + force.x, velocity.y + force.y); }
 	}

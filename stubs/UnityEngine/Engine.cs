@@ -8,13 +8,10 @@ namespace UnityEngine {
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale = 1f;
-		public static int frameCount { get { return World.FrameCount; } }
 
-		internal static void Reset () { time = deltaTime = unscaledTime = unscaledDeltaTime = 0f; timeScale = 1f; }
+		internal static void Reset () { time = deltaTime = unscaledTime = 0f; timeScale = 1f; }
 		internal static void Advance (float dt) {
-			unscaledDeltaTime = dt;
 			unscaledTime += dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
@@ -54,8 +51,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log (object message) { Console.WriteLine(message); }
-		public static void LogWarning (object message) { Console.WriteLine(message); }
-		public static void LogError (object message) { Console.Error.WriteLine(message); }
 	}
 
 	public class YieldInstruction {}

@@ -36,8 +36,6 @@ namespace UnityEngine {
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
-		public int GetInstanceID () { return instanceId; }
-
 		public override string ToString () { return name + " (" + GetType().FullName + ")"; }
 
 		static bool IsNull (Object o) { return ReferenceEquals(o, null) || o.destroyed; }
@@ -137,8 +135,6 @@ namespace UnityEngine {
 			World.Refresh(this);
 		}
 
-		public bool CompareTag (string t) { return tag == t; }
-
 		public T AddComponent<T> () where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent (Type type) {
 			Component c = (Component)Activator.CreateInstance(type, true);
@@ -177,7 +173,6 @@ namespace UnityEngine {
 		public void SendMessage (string methodName, object value = null) { World.SendMessage(this, methodName, value); }
 
 		public static GameObject Find (string name) { return World.Find(name); }
-		public static GameObject FindWithTag (string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag (string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag (string tag) {
 			return World.AllObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
@@ -248,7 +243,6 @@ namespace UnityEngine {
 		public void StopCoroutine (Coroutine routine) { if (routine != null) routine.done = true; }
 		public void StopCoroutine (IEnumerator routine) { World.StopCoroutines(this, routine); }
 		public void StopCoroutine (string methodName) { World.StopCoroutines(this, methodName); }
-		public void StopAllCoroutines () { World.StopCoroutines(this, null); }
 
 		public void Invoke (string methodName, float time) { World.AddInvoke(this, methodName, time, -1f); }
 		public void InvokeRepeating (string methodName, float time, float repeatRate) { World.AddInvoke(this, methodName, time, repeatRate); }

@@ -67,7 +67,6 @@ namespace UnityEngine {
 		public void Rotate (Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
 		public void Rotate (float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 		public void Rotate (Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
-		public void Translate (Vector3 translation) { position = position + translation; }
 
 		public Transform root { get { Transform t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
 		public int childCount { get { return children.Count; } }
@@ -79,9 +78,6 @@ namespace UnityEngine {
 			list.Remove(this);
 			list.Insert(System.Math.Clamp(index, 0, list.Count), this);
 		}
-		public void SetAsLastSibling () { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling () { SetSiblingIndex(0); }
-		public bool IsChildOf (Transform p) { for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true; return false; }
 
 		/// Finds a child by name, or by a path such as "A/B"; inactive children are found too.
 		public Transform Find (string path) {
@@ -96,7 +92,6 @@ namespace UnityEngine {
 			}
 			return current;
 		}
-		public Transform FindChild (string path) { return Find(path); }
 
 		public IEnumerator GetEnumerator () { return new List<Transform>(children).GetEnumerator(); }
 	}
@@ -104,8 +99,6 @@ namespace UnityEngine {
 	public class RectTransform : Transform {
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
 		public Vector2 pivot = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 
 		// Anchors stay at the parent's centre here, so the anchored position is the local one.
 		public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }

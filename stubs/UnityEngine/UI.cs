@@ -14,16 +14,12 @@ namespace UnityEngine.Events {
 	public class UnityEvent {
 		public UnityAction listeners;
 		public void AddListener (UnityAction call) { listeners += call; }
-		public void RemoveListener (UnityAction call) { listeners -= call; }
-		public void RemoveAllListeners () { listeners = null; }
 		public void Invoke () { listeners?.Invoke(); }
 	}
 
 	public class UnityEvent<T0> {
 		public UnityAction<T0> listeners;
 		public void AddListener (UnityAction<T0> call) { listeners += call; }
-		public void RemoveListener (UnityAction<T0> call) { listeners -= call; }
-		public void RemoveAllListeners () { listeners = null; }
 		public void Invoke (T0 arg0) { listeners?.Invoke(arg0); }
 	}
 }
@@ -110,8 +106,6 @@ namespace UnityEngine.EventSystems {
 namespace UnityEngine.UI {
 
 	public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
-	public enum VerticalWrapMode { Truncate = 0, Overflow = 1 }
-	public enum TextAnchor { UpperLeft = 0, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 
 	public struct TextGenerationSettings {
 		public Vector2 generationExtents;
@@ -137,7 +131,6 @@ namespace UnityEngine.UI {
 
 	public class Graphic : UIBehaviour {
 		public Color color = Color.white;
-		public bool raycastTarget = true;
 		public Material material;
 	}
 
@@ -146,9 +139,7 @@ namespace UnityEngine.UI {
 	public class Text : MaskableGraphic {
 		public string text = "";
 		public int fontSize = 14;
-		public TextAnchor alignment;
 		public HorizontalWrapMode horizontalOverflow;
-		public VerticalWrapMode verticalOverflow;
 		public bool resizeTextForBestFit;
 		public int resizeTextMaxSize = 40;
 		public readonly TextGenerator cachedTextGenerator = new TextGenerator();
@@ -164,14 +155,11 @@ namespace UnityEngine.UI {
 		public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
 		public Sprite sprite;
 		public Type type;
-		public float fillAmount = 1f;
-		public bool preserveAspect;
 		public void SetNativeSize () {}
 	}
 
 	public class Selectable : UIBehaviour {
 		public bool interactable = true;
-		public Graphic targetGraphic;
 	}
 
 	public class Button : Selectable, ISubmitHandler, IPointerClickHandler {
@@ -196,10 +184,7 @@ namespace UnityEngine.UI {
 
 	public class InputField : Selectable {
 		public class OnChangeEvent : Events.UnityEvent<string> {}
-		public class SubmitEvent : Events.UnityEvent<string> {}
 		public OnChangeEvent onValueChanged = new OnChangeEvent();
-		public SubmitEvent onEndEdit = new SubmitEvent();
-		public int characterLimit;
 		public int caretPosition;
 		public Text textComponent;
 		string value = "";
@@ -207,7 +192,6 @@ namespace UnityEngine.UI {
 			get { return value; }
 			set {
 				string v = value ?? "";
-				if (characterLimit > 0 && v.Length > characterLimit) v = v.Substring(0, characterLimit);
 				if (this.value == v) return;
 				this.value = v;
 				if (textComponent != null) textComponent.text = v;

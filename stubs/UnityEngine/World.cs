@@ -19,10 +19,10 @@ namespace UnityEngine {
 
 		/// Exceptions thrown by the scripts, logged as Unity does and kept for the tests.
 		public static readonly List<Exception> Errors = new List<Exception>();
-		public static int FrameCount { get; private set; }
+		internal static int FrameCount { get; private set; }
 		public static bool QuitRequested { get; set; }
-		/// Raised when a key is read, so the host can tell what input the scripts look at.
-		public static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
+		/// The keys pressed for this frame.
+		internal static readonly HashSet<KeyCode> KeysDown = new HashSet<KeyCode>();
 
 		class InvokeCall {
 			public MonoBehaviour target;
