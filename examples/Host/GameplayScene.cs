@@ -231,8 +231,7 @@ public static partial class Scenes {
 		vis.gameplayBackgroundArgs = new[] { "1-4", "2-4" };
 		vis.toolEffect = Enumerable.Range(0, 9).Select(i => GpToolEffectPrefab(i)).ToArray();
 		spiderGen.spiderPrefab = GpSpiderPrefab(trail);
-		hinter.tutorialPrefab = new[] { GpTitledHintPrefab(), GpTooltipPrefab() };
-		hinter.hintDatas = GpHints(tools.transform, star.transform, hints.transform);
+		HintShower(hinter, tools.transform, star.transform);
 
 		// Last, so every other Start has run before it builds the board.
 		BoardLogic logic = Add<BoardLogic>(board);
@@ -452,49 +451,4 @@ public static partial class Scenes {
 		return spider.transform;
 	}
 
-	/// The titled pop-up (TutorialType Tutorial): title, picture, typed text, voice and OK.
-	static Transform GpTitledHintPrefab () {
-		GameObject hint = Prefab("TitledHint");
-		Anim(hint, false, Clip("TutorialTitledEnter", 0.5f), Clip("TutorialTitledExit", 0.5f));
-		TitledHintControl control = Add<TitledHintControl>(hint);
-		GpAudio(Child(hint, "Voice")).clip = null;
-		Label(hint, "TitleText");
-		Add<Image>(Child(hint, "Image"));
-		Add<ChatTypewriter>(Label(hint, "ContentText").gameObject);
-		GpButton(hint, "HintOK", control.OKPressed);
-		return hint.transform;
-	}
-
-	/// The tooltip (the other TutorialTypes): one line, four arrows and OK.
-	static Transform GpTooltipPrefab () {
-		GameObject hint = Prefab("TooltipHint");
-		SimpleHintControl control = Add<SimpleHintControl>(hint);
-		Label(hint, "ContentText");
-		for (int i = 0; i < 4; i++) Child(hint, "Arrow" + i);
-		GpButton(hint, "TooltipOK", control.OKPressed);
-		return hint.transform;
-	}
-
-	/// The hint list shared with the upgrade scene (see the data notes): id h reads line 2h
-	/// (title) or 2h+1 (tooltip) of Texts/Hints.
-	static HintData[] GpHints (Transform tools, Transform elementStar, Transform hints) {
-		TextAsset text = Asset("Texts/Hints");
-		HintData Titled (HintType type, string args, int id) {
-			return new HintData { tutorialType = TutorialType.Tutorial, text = text, textIndex = 2 * id, hintType = type, arguments = args };
-		}
-		HintData Tip (HintType type, string args, int id, Transform place) {
-			return new HintData { tutorialType = TutorialType.ToolTipUpperLeft, text = text, textIndex = 2 * id + 1, hintType = type, arguments = args, placement = place };
-		}
-		HintData[] list = new HintData[17];
-		list[0] = Titled(HintType.ChapterStart, "1", 0);
-		list[1] = Titled(HintType.ChapterStart, "2", 1);
-		for (int t = 0; t < 9; t++) list[2 + t] = Tip(HintType.Tool, t.ToString(), 2 + t, tools.Find("Tool" + t));
-		list[11] = Titled(HintType.FirstUpgrade, "", 11);
-		list[12] = Titled(HintType.Objective, "", 12);
-		list[13] = Tip(HintType.UpgradeAffordable, "", 13, elementStar);
-		list[14] = Tip(HintType.Elixir, "", 14, hints.Find("ElixirPlace"));
-		list[15] = Titled(HintType.Disable, "", 15);
-		list[16] = Tip(HintType.Spider, "", 16, hints.Find("SpiderPlace"));
-		return list;
-	}
 }

@@ -112,4 +112,55 @@ public static partial class Scenes {
 	public static Animation Anim (GameObject go, params string[] clipNames) {
 		return Anim(go, false, clipNames.Select(n => Clip(n, 0.5f)).ToArray());
 	}
+
+	/// The pop-up hints of a scene's HintController: the titled and tooltip prefabs and the hint
+	/// list shared by every scene (see the data notes): id h reads line 2h (title) or 2h+1 (tooltip)
+	/// of Texts/Hints; tooltips point at the tool buttons, the element star and the hint places.
+	public static void HintShower (HintController hinter, Transform tools, Transform elementStar) {
+		hinter.tutorialPrefab = new[] { TitledHintPrefab(), TooltipPrefab() };
+		Transform hints = hinter.transform;
+		TextAsset text = Asset("Texts/Hints");
+		HintData Titled (HintType type, string args, int id) {
+			return new HintData { tutorialType = TutorialType.Tutorial, text = text, textIndex = 2 * id, hintType = type, arguments = args };
+		}
+		HintData Tip (HintType type, string args, int id, Transform place) {
+			return new HintData { tutorialType = TutorialType.ToolTipUpperLeft, text = text, textIndex = 2 * id + 1, hintType = type, arguments = args, placement = place };
+		}
+		HintData[] list = new HintData[17];
+		list[0] = Titled(HintType.ChapterStart, "1", 0);
+		list[1] = Titled(HintType.ChapterStart, "2", 1);
+		for (int t = 0; t < 9; t++) list[2 + t] = Tip(HintType.Tool, t.ToString(), 2 + t, tools?.Find("Tool" + t));
+		list[11] = Titled(HintType.FirstUpgrade, "", 11);
+		list[12] = Titled(HintType.Objective, "", 12);
+		list[13] = Tip(HintType.UpgradeAffordable, "", 13, elementStar);
+		list[14] = Tip(HintType.Elixir, "", 14, hints.Find("ElixirPlace"));
+		list[15] = Titled(HintType.Disable, "", 15);
+		list[16] = Tip(HintType.Spider, "", 16, hints.Find("SpiderPlace"));
+		hinter.hintDatas = list;
+	}
+
+	/// The titled pop-up (TutorialType Tutorial): title, picture, typed text, voice and OK.
+	static Transform TitledHintPrefab () {
+		GameObject hint = Prefab("TitledHint");
+		Anim(hint, false, Clip("TutorialTitledEnter", 0.5f), Clip("TutorialTitledExit", 0.5f));
+		TitledHintControl control = Add<TitledHintControl>(hint);
+		GameObject voice = Child(hint, "Voice");
+		Add<AudioSource>(voice);
+		Add<SFXControl>(voice);
+		Label(hint, "TitleText");
+		Add<Image>(Child(hint, "Image"));
+		Add<ChatTypewriter>(Label(hint, "ContentText").gameObject);
+		Add<Button>(Child(hint, "HintOK")).onClick.AddListener(control.OKPressed);
+		return hint.transform;
+	}
+
+	/// The tooltip (the other TutorialTypes): one line, four arrows and OK.
+	static Transform TooltipPrefab () {
+		GameObject hint = Prefab("TooltipHint");
+		SimpleHintControl control = Add<SimpleHintControl>(hint);
+		Label(hint, "ContentText");
+		for (int i = 0; i < 4; i++) Child(hint, "Arrow" + i);
+		Add<Button>(Child(hint, "TooltipOK")).onClick.AddListener(control.OKPressed);
+		return hint.transform;
+	}
 }

@@ -32,8 +32,7 @@ public static partial class Scenes {
 		Child(hints, "ElixirPlace");
 		Child(hints, "SpiderPlace");
 		HintController hc = Add<HintController>(hints);
-		hc.tutorialPrefab = new[] { UpgradeTitledHint(), UpgradeSimpleHint() };
-		hc.hintDatas = UpgradeHints(hints.transform);
+		HintShower(hc, null, null);
 
 		GameObject list = Child(root, "UpgradeList");
 		Anim(list, "UpgradeListXit", "UpgradeListEnter");
@@ -208,41 +207,5 @@ public static partial class Scenes {
 		MapControl mc = Add<MapControl>(map);
 		mc.clearStamp = clear.transform;
 		mc.currentChapter = current.transform;
-	}
-
-	/// The hints of both HintControllers (ids as in the data notes): all titled pop-ups.
-	static HintData[] UpgradeHints (Transform placement) {
-		HintType[] types = { HintType.ChapterStart, HintType.ChapterStart, HintType.Tool, HintType.Tool, HintType.Tool,
-			HintType.Tool, HintType.Tool, HintType.Tool, HintType.Tool, HintType.Tool, HintType.Tool, HintType.FirstUpgrade,
-			HintType.Objective, HintType.UpgradeAffordable, HintType.Elixir, HintType.Disable, HintType.Spider };
-		TextAsset text = Asset("Texts/Hints");
-		HintData[] hints = new HintData[types.Length];
-		for (int h = 0; h < types.Length; h++) {
-			string args = h < 2 ? (h + 1).ToString() : h < 11 ? (h - 2).ToString() : "";
-			hints[h] = new HintData { tutorialType = TutorialType.Tutorial, text = text, textIndex = 2 * h, hintType = types[h],
-				arguments = args, placement = placement, image = Blank() };
-		}
-		return hints;
-	}
-
-	static Transform UpgradeTitledHint () {
-		GameObject p = Prefab("HintDialog");
-		Anim(p, "TutorialTitledEnter", "TutorialTitledExit");
-		Add<AudioSource>(Child(p, "Voice"));
-		Label(p, "TitleText");
-		Add<Image>(Child(p, "Image"));
-		Add<ChatTypewriter>(Label(p, "ContentText").gameObject);
-		TitledHintControl t = Add<TitledHintControl>(p);
-		Add<Button>(Child(p, "OKButton")).onClick.AddListener(t.OKPressed);
-		return p.transform;
-	}
-
-	static Transform UpgradeSimpleHint () {
-		GameObject p = Prefab("HintTooltip");
-		Label(p, "ContentText");
-		for (int i = 0; i < 4; i++) Child(p, "Arrow" + i);
-		SimpleHintControl s = Add<SimpleHintControl>(p);
-		Add<Button>(Child(p, "OKButton")).onClick.AddListener(s.OKPressed);
-		return p.transform;
 	}
 }

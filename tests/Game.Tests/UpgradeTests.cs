@@ -92,7 +92,7 @@ public class UpgradeTests : GameTest {
 		Run("click SkipBtn");
 		Assert.Null(GameObject.Find("NextBtn"));
 		Assert.True(GameObject.Find("UpgradeList").GetComponent<Animation>().IsPlaying("UpgradeListEnter"));
-		Assert.Equal("Upgrades", Text("HintDialog(Clone)/TitleText"));
+		Assert.Equal("Upgrades", Text("TitledHint(Clone)/TitleText"));
 	}
 
 	[Fact]
