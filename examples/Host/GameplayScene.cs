@@ -159,11 +159,8 @@ public static partial class Scenes {
 		Label(replayWindow, "Text");
 
 		// Hints: the two pop-up prefabs and the hint list.
-		GameObject hints = Child(board, "HintController");
-		Child(hints, "ElixirPlace");
-		Child(hints, "SpiderPlace");
-		HintController hinter = Add<HintController>(hints);
-		vis.hintController = hints.transform;
+		HintController hinter = HintShower(board, "HintController");
+		vis.hintController = hinter.transform;
 
 		// Spiders.
 		GameObject spiders = Child(board, "SpiderGenerator");
@@ -231,7 +228,7 @@ public static partial class Scenes {
 		vis.gameplayBackgroundArgs = new[] { "1-4", "2-4" };
 		vis.toolEffect = Enumerable.Range(0, 9).Select(i => GpToolEffectPrefab(i)).ToArray();
 		spiderGen.spiderPrefab = GpSpiderPrefab(trail);
-		HintShower(hinter, tools.transform, star.transform);
+		HintList(hinter, tools.transform, star.transform);
 
 		// Last, so every other Start has run before it builds the board.
 		BoardLogic logic = Add<BoardLogic>(board);

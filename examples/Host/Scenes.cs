@@ -113,10 +113,18 @@ public static partial class Scenes {
 		return Anim(go, false, clipNames.Select(n => Clip(n, 0.5f)).ToArray());
 	}
 
+	/// A HintController with the places it looks up.
+	static HintController HintShower (GameObject parent, string name) {
+		GameObject hints = Child(parent, name);
+		Child(hints, "ElixirPlace");
+		Child(hints, "SpiderPlace");
+		return Add<HintController>(hints);
+	}
+
 	/// The pop-up hints of a scene's HintController: the titled and tooltip prefabs and the hint
 	/// list shared by every scene (see the data notes): id h reads line 2h (title) or 2h+1 (tooltip)
 	/// of Texts/Hints; tooltips point at the tool buttons, the element star and the hint places.
-	public static void HintShower (HintController hinter, Transform tools, Transform elementStar) {
+	static void HintList (HintController hinter, Transform tools, Transform elementStar) {
 		hinter.tutorialPrefab = new[] { TitledHintPrefab(), TooltipPrefab() };
 		Transform hints = hinter.transform;
 		TextAsset text = Asset("Texts/Hints");

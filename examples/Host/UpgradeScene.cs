@@ -28,11 +28,7 @@ public static partial class Scenes {
 		Label(title, "ChapterText");
 		Label(title, "ChapterTitle");
 
-		GameObject hints = Child(root, "HintShower");
-		Child(hints, "ElixirPlace");
-		Child(hints, "SpiderPlace");
-		HintController hc = Add<HintController>(hints);
-		HintShower(hc, null, null);
+		HintList(HintShower(root, "HintShower"), null, null);
 
 		GameObject list = Child(root, "UpgradeList");
 		Anim(list, "UpgradeListXit", "UpgradeListEnter");
