@@ -68,6 +68,8 @@ public static partial class Scenes {
 		Label(level, "Stage");
 		Label(top, "AllScore", "0");
 		vis.goalContainer = Child(top, "Goals").transform;
+		// UI placed in canvas units, as on a camera's canvas: 100 of them to a world unit.
+		top.transform.localScale = potions.transform.localScale = Vector3.one * 0.01f;
 
 		GameObject elements = Child(board, "ElementPanel");
 		Anim(elements, "GameplayEndingElement");
