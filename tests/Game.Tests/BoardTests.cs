@@ -19,9 +19,7 @@ public class BoardTests : GameTest {
 
 	/// A new player on the given stage text, loaded as the menu's custom stage does.
 	void Play (string level, bool tutorial = false, int seed = 7, bool relaxed = false) {
-		Random.InitState(seed);
-		Boot();
-		Manager.LoadPlayerData(Manager.AddPlayer("TESTER"));
+		BootWithPlayer("TESTER", seed);
 		Manager.openingMovie = true;
 		Manager.tutorial = tutorial;
 		Manager.relaxed = relaxed;

@@ -33,6 +33,13 @@ public abstract class GameTest : IDisposable {
 		World.QuitRequested = false;
 	}
 
+	/// Boots with a fixed random seed, then adds and loads a player as the menu does.
+	protected void BootWithPlayer (string name, int seed = 7) {
+		UnityEngine.Random.InitState(seed);
+		Boot();
+		Manager.LoadPlayerData(Manager.AddPlayer(name));
+	}
+
 	protected void Run (params string[] lines) { foreach (string l in lines) Host.Execute(l); }
 
 	public void Dispose () {

@@ -12,9 +12,7 @@ public class ScreenTests : GameTest {
 	static T Get<T> (string path) where T : Component { return GameObject.Find(path).GetComponent<T>(); }
 
 	void To (string scene, int chapter = 1, int stage = 1, bool[] bought = null, bool titleSeen = true) {
-		Random.InitState(7);
-		Boot();
-		Manager.LoadPlayerData(Manager.AddPlayer("TOM"));
+		BootWithPlayer("TOM");
 		Manager.tutorial = false;
 		Manager.chapterIndex = chapter;
 		Manager.stageIndex = stage;

@@ -9,9 +9,7 @@ public class StageTests : GameTest {
 
 	/// A new player, set up as the menu leaves it, then the stage loaded as GoToNextStage does.
 	void Play (int chapter = 1, int stage = 1, bool relaxed = false, params int[] unlockedChips) {
-		Random.InitState(7);
-		Boot();
-		Manager.LoadPlayerData(Manager.AddPlayer("TESTER"));
+		BootWithPlayer("TESTER");
 		Manager.openingMovie = true;
 		Manager.tutorial = false;
 		Manager.relaxed = relaxed;

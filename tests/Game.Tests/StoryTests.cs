@@ -7,8 +7,7 @@ using Xunit;
 public class StoryTests : GameTest {
 
 	void ToStory (bool opening) {
-		Boot();
-		Manager.LoadPlayerData(Manager.AddPlayer("TOM"));
+		BootWithPlayer("TOM");
 		SceneChanger changer = GameObject.Find("SceneChanger").GetComponent<SceneChanger>();
 		if (opening) changer.ChangeToOpeningScene(); else changer.ChangeToEndingScene();
 		Host.Frame();

@@ -9,8 +9,7 @@ public class UpgradeTests : GameTest {
 
 	/// A player in the given chapter with these elements and bought slots, in the upgrade scene.
 	void ToUpgrade (int chapter, float[] elements, bool[] bought, bool titleSeen = true) {
-		Boot();
-		Manager.LoadPlayerData(Manager.AddPlayer("TOM"));
+		BootWithPlayer("TOM");
 		Manager.chapterIndex = chapter;
 		Manager.elements = elements;
 		Manager.upgrade = bought;
