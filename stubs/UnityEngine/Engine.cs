@@ -23,10 +23,10 @@ namespace UnityEngine {
 	}
 
 	public static class Input {
-		internal static bool mouseDown;
 		public static Vector3 mousePosition;
 		public static bool GetKeyDown (KeyCode key) { return World.KeysDown.Contains(key); }
-		public static bool GetMouseButtonDown (int button) { return mouseDown && button == 0; }
+		// The host's pointer presses reach the UI's events only; no raw mouse button goes down.
+		public static bool GetMouseButtonDown (int button) { return false; }
 		/// Host side: the player presses the key for the next frame.
 		public static void Press (KeyCode key) { World.KeysDown.Add(key); }
 	}

@@ -62,17 +62,18 @@ namespace UnityEngine {
 			FrameCount++;
 			Time.Advance(dt);
 			RunStarts();
-			foreach (Component c in Behaviours()) {
-				if (c.started && Live(c)) Call(c, "Update");
+			// Only components started above get Update and LateUpdate this frame, so one list serves both.
+			List<Component> started = Behaviours().Where(c => c.started).ToList();
+			foreach (Component c in started) {
+				if (Live(c)) Call(c, "Update");
 			}
 			RunCoroutines();
 			RunInvokes();
-			foreach (Component c in Behaviours()) {
-				if (c.started && Live(c)) Call(c, "LateUpdate");
+			foreach (Component c in started) {
+				if (Live(c)) Call(c, "LateUpdate");
 			}
 			EndOfFrame();
 			KeysDown.Clear();
-			Input.mouseDown = false;
 		}
 
 		static List<Component> Behaviours () {
