@@ -1570,6 +1570,8 @@ public class BoardLogic : MonoBehaviour {
 			Vector3 goalPos = boardVisualizer.GetGoalPos((int)decIndex);
 			boardVisualizer.ReparentEffect (tileTrans.gameObject);
 			tileAnim.Erasing (EraseType.GOAL, goalPos, decIndex);
+		}else{
+			tileAnim.EraseTile (decIndex);
 		}
 	}
 
@@ -4037,6 +4039,10 @@ public class BoardLogic : MonoBehaviour {
 	}
 
 	public void ResumeAllTimer(){
+		// After a win or a time-up the timers stay stopped.
+		if (stageCompleted){
+			return;
+		}
 		boardTimer.StartStageTimer();
 		if (!relaxed){
 			boardVisualizer.StartStageTimer();

@@ -37,6 +37,8 @@ public class MenuControl : MonoBehaviour {
 		// This looks the object up by name, while MainMenuControl finds it by tag.
 		GameObject gameManagerObj = GameObject.Find ("SceneChanger");
 		SceneChanger sceneChanger = gameManagerObj.GetComponent<SceneChanger> ();
+		// A pause (Space) left before the menu must not carry into the next scene.
+		Time.timeScale = 1f;
 		sceneChanger.ChangeToMainScene ();
 	}
 }

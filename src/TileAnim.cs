@@ -57,7 +57,6 @@ public class TileAnim : MonoBehaviour {
         // starts here, once the renderer references exist.
         if( this.autoanim ) {
             StartCoroutine( this.autofunc );
-            this.enabled = true;
         }
         }
 

@@ -182,7 +182,7 @@ namespace UnityEngine {
 	public class Component : Object {
 		GameObject owner;
 		internal bool awoken, started, enableNotified;
-		internal long order = World.NextOrder();
+		internal long order = World.NextOrder(), updateOrder;
 
 		// The engine's messages: scripts get theirs by name; built-in components override this.
 		internal virtual void Message (string message) {}

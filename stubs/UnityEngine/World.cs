@@ -63,7 +63,7 @@ namespace UnityEngine {
 			Time.Advance(dt);
 			RunStarts();
 			// Only components started above get Update and LateUpdate this frame, so one list serves both.
-			List<Component> started = Behaviours().Where(c => c.started).ToList();
+			List<Component> started = Behaviours().Where(c => c.started).OrderBy(c => c.updateOrder).ToList();
 			foreach (Component c in started) {
 				if (Live(c)) Call(c, "Update");
 			}
@@ -174,6 +174,8 @@ namespace UnityEngine {
 				bool on = active && (!(c is Behaviour b) || b.enabledValue) && !c.destroyed;
 				if (on && !c.enableNotified) {
 					c.enableNotified = true;
+					// As in Unity, a behaviour joins the end of the update list when it is enabled.
+					c.updateOrder = NextOrder();
 					Call(c, "OnEnable");
 				} else if (!on && c.enableNotified) {
 					c.enableNotified = false;

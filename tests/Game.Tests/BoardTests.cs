@@ -118,6 +118,13 @@ public class BoardTests : GameTest {
 		Assert.Equal(tiles.ToString(), Text("Goal0/Text"));
 		Wait(4f);
 		Assert.Equal((36 - tiles).ToString(), Text("Elemen3/Count"));
+
+		// With no tile goal open, a lost tile layer fades out and goes.
+		Play(Level("0,1,2", "0", "99", tile: new string('1', 36)), relaxed: true);
+		Swap();
+		Settle();
+		Assert.True(Count("Tiles") < 36);
+		Assert.DoesNotContain(GameObject.Find("Effects").transform.Cast<Transform>(), t => t.name.Contains("Tile"));
 	}
 
 	[Fact]
@@ -161,7 +168,7 @@ public class BoardTests : GameTest {
 
 	[Fact]
 	public void ToolsUnlockByStageCostManaAndStrike () {
-		Play(Level("0,1,2", "0,1", "99,99").Replace("[MAXMANA]60", "[MAXMANA]6"), relaxed: true);
+		Play(Level("0,1,2", "0,1", "99,99").Replace("[MAXMANA]60", "[MAXMANA]6"), relaxed: true, seed: 1);
 		Assert.Equal("toolOff0", ToolSprite(0));
 		for (int i = 0; i < 10 && ToolSprite(7) == "toolOff7"; i++) {
 			Swap();
@@ -173,11 +180,14 @@ public class BoardTests : GameTest {
 		int fruit = int.Parse(Text("Elemen0/Count"));
 		Run("click Tool0");
 		Assert.NotNull(GameObject.Find("ToolCursor"));
-		Run("click Button2-2");
+		Run("click Button0-0");
 		Assert.Null(GameObject.Find("ToolCursor"));
+		// A line at once: its new chips fall in while (0,0) is still being erased, and leave it alone.
+		Swap();
 		Wait(1f);
 		Settle();
-		Assert.Contains("Reporting Erase (2.0, 2.0)", Out.ToString());
+		Assert.Equal(36, Count("Chips"));
+		Assert.Contains("Reporting Erase (0.0, 0.0)", Out.ToString());
 		Assert.True(int.Parse(Text("Elemen0/Count")) > fruit);
 
 		for (int i = 0; i < 10 && ToolSprite(7) == "toolOff7"; i++) {
@@ -220,8 +230,9 @@ public class BoardTests : GameTest {
 		Assert.True(Clock() < clock);
 		Run("key Space");
 		Assert.True(Shown("Pause"));
-		Run("key Space", "key Escape", "click MainMenu");
+		Run("key Escape", "click MainMenu");
 		Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+		Assert.Equal(1f, Time.timeScale);
 	}
 
 	[Fact]

@@ -8,8 +8,8 @@ using Xunit;
 public class StageTests : GameTest {
 
 	/// A new player, set up as the menu leaves it, then the stage loaded as GoToNextStage does.
-	void Play (int chapter = 1, int stage = 1, bool relaxed = false, params int[] unlockedChips) {
-		BootWithPlayer("TESTER");
+	void Play (int chapter = 1, int stage = 1, bool relaxed = false, int seed = 7, params int[] unlockedChips) {
+		BootWithPlayer("TESTER", seed);
 		Manager.openingMovie = true;
 		Manager.tutorial = false;
 		Manager.relaxed = relaxed;
@@ -33,6 +33,12 @@ public class StageTests : GameTest {
 			grid[int.Parse(xy[0]), int.Parse(xy[1])] = int.Parse(chip.GetComponent<SpriteRenderer>().sprite.name.Substring(4));
 		}
 		return grid;
+	}
+
+	/// In every column, the chips that fell in since the given set sit above those that were there.
+	static bool NewChipsOnTop (Transform[] before) {
+		var cells = GameObject.Find("Chips").transform.Cast<Transform>().Select(c => (c, xy: c.name.Substring(4).Split('-'))).ToList();
+		return cells.Where(n => !before.Contains(n.c)).All(n => !cells.Any(o => before.Contains(o.c) && o.xy[0] == n.xy[0] && int.Parse(o.xy[1]) < int.Parse(n.xy[1])));
 	}
 
 	static bool HasLine (int[,] g) {
@@ -97,15 +103,17 @@ public class StageTests : GameTest {
 
 	[Fact]
 	public void SwapsMatchScoreRefillAndSwapBack () {
-		Play();
+		Play(seed: 15);
 		Assert.Equal("1", Text("Level/Chapter"));
 		Assert.Equal("6", Text("Goal0/Text"));
 		Assert.Equal(36, GameObject.Find("Chips").transform.childCount);
 		Assert.Null(GameObject.Find("CloneBoard"));
 		Assert.False(HasLine(Grid()));
 
+		Transform[] old = GameObject.Find("Chips").transform.Cast<Transform>().ToArray();
 		Swap();
 		Settle();
+		Assert.True(NewChipsOnTop(old));
 		Assert.True(int.Parse(Text("AllScore")) >= 9);
 		Assert.True(int.Parse(Text("Elemen0/Count")) >= 3);
 		Assert.Equal(36, GameObject.Find("Chips").transform.childCount);
@@ -122,11 +130,18 @@ public class StageTests : GameTest {
 	[Fact]
 	public void GoalsMetShowCompleteWindowSaveAndGoToUpgrade () {
 		Play(relaxed: true);
+		// With tutorials on, the chapter pop-up is still up when the goals are met.
+		Manager.tutorial = true;
+		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
+		Run("wait 4");
 		for (int i = 0; i < 60 && GameObject.Find("Goal0/Done") == null; i++) {
 			Swap();
 			Settle();
 		}
 		Run("wait 6");
+		int clock = Object.FindObjectOfType<BoardTimer>().GetStageTime();
+		Run("wait 2");
+		Assert.Equal(clock, Object.FindObjectOfType<BoardTimer>().GetStageTime());
 		Assert.Equal(2, Manager.stageIndex);
 		Assert.Equal("5", Text("CompleteWindow/Bonus"));
 		Assert.Equal(((int)Manager.score).ToString(), Text("CompleteWindow/Score"));
@@ -164,7 +179,7 @@ public class StageTests : GameTest {
 
 	[Fact]
 	public void UnlockedRichStoneMultipliesTheCountByOnePointFour () {
-		Play(1, 2, false, 17, 18);
+		Play(1, 2, false, 7, 17, 18);
 		Run("send Board TriggerShowCompleteWindow");
 		Assert.Equal(0f, Manager.elements[2]);
 		Assert.Equal(2.8f, Manager.elements[3], 3);
