@@ -38,7 +38,7 @@ public class FPSChanger : MonoBehaviour {
 
 	void UpdateFPS() {
 		// This is the speed of the single latest frame, not an average.
-		float fps = (1 / Time.deltaTime);
+		float fps = (1 / Time.unscaledDeltaTime);
 		textFPS.text				= "FPS: " + (int)fps;
 	}
 }

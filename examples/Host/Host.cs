@@ -148,5 +148,8 @@ public static class Host {
 		foreach (SpriteRenderer r in go.GetComponentsInChildren<SpriteRenderer>()) {
 			if (r.enabled && r.sprite != null) Output.WriteLine("  " + r.name + ": [" + r.sprite.name + "]");
 		}
+		foreach (Image i in go.GetComponentsInChildren<Image>()) {
+			if (i.enabled && i.sprite != null) Output.WriteLine("  " + i.name + ": [" + i.sprite.name + "]");
+		}
 	}
 }

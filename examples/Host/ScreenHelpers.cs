@@ -58,6 +58,9 @@ public static partial class Scenes {
 		creator.textIndex = 1;
 		creator.textOrder = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
 		creator.textSpriteInOrder = creator.textOrder.Select(c => Blank("letter" + c)).ToArray();
+		// The stage-complete clip shows the letters, which hide themselves at start.
+		texts.Find("StageCompleteText").GetComponent<Animation>().GetClip("CompleteTextEnter")
+			.SetCurve("Letters", typeof(GameObject), "m_IsActive", AnimationCurve.Constant(0f, 2f, 1f));
 
 		GameObject bubble = Prefab("TubeBubble");
 		Add<Image>(bubble);
@@ -123,6 +126,7 @@ public static partial class Scenes {
 		Add<Image>(line);
 		AnimationClip flicker = Clip("MovieLine", 0.2f, 0.1f, "NextAnim");
 		flicker.wrapMode = WrapMode.Loop;
+		flicker.SetCurve("", typeof(Image), "m_Enabled", AnimationCurve.Constant(0f, 0.2f, 1f));
 		Anim(line, false, flicker);
 		Add<MovieLineController>(line).lineSprites = new[] { Blank("line0"), Blank("line1") };
 	}

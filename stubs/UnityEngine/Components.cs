@@ -40,11 +40,39 @@ namespace UnityEngine {
 		public Object objectReferenceParameter;
 	}
 
+	public struct Keyframe {
+		public float time;
+		public float value;
+		public Keyframe (float time, float value) { this.time = time; this.value = value; }
+	}
+
+	/// Keyed values over time: linear between keys, held before the first and after the last.
+	public class AnimationCurve {
+		public Keyframe[] keys;
+		public AnimationCurve (params Keyframe[] keys) { this.keys = keys; }
+		public static AnimationCurve Constant (float timeStart, float timeEnd, float value) {
+			return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
+		}
+		public float Evaluate (float time) {
+			if (keys.Length == 0) return 0f;
+			if (time <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++) {
+				if (time <= keys[i].time) return Mathf.Lerp(keys[i - 1].value, keys[i].value, (time - keys[i - 1].time) / (keys[i].time - keys[i - 1].time));
+			}
+			return keys[keys.Length - 1].value;
+		}
+	}
+
 	public class AnimationClip : Object {
 		public float length;
 		public WrapMode wrapMode;
 		public AnimationEvent[] events = new AnimationEvent[0];
+		internal readonly List<(string path, System.Type type, string property, AnimationCurve curve)> curves = new List<(string, System.Type, string, AnimationCurve)>();
 		public void AddEvent (AnimationEvent e) { events = events.Concat(new[] { e }).OrderBy(x => x.time).ToArray(); }
+		/// Animates a property of the object at the path below the animated one ("" is itself).
+		public void SetCurve (string relativePath, System.Type type, string propertyName, AnimationCurve curve) {
+			curves.Add((relativePath, type, propertyName, curve));
+		}
 	}
 
 	class AnimationState {
@@ -53,7 +81,8 @@ namespace UnityEngine {
 	}
 
 	/// Legacy animation: named clips, played one at a time; each clip's events call the named
-	/// method on the object's scripts when the clip's time passes them.
+	/// method on the object's scripts when the clip's time passes them, and its curves set their
+	/// properties as it plays.
 	public class Animation : Behaviour {
 		public AnimationClip clip;
 		public bool playAutomatically = true;
@@ -82,6 +111,7 @@ namespace UnityEngine {
 				return false;
 			}
 			current = new AnimationState { clip = c };
+			Sample(current);
 			if (c.events.Any(e => e.time <= 0f)) Advance(0f, true);
 			return true;
 		}
@@ -96,6 +126,7 @@ namespace UnityEngine {
 			if (state == null || !isActiveAndEnabled) return;
 			float from = state.time;
 			state.time += dt;
+			Sample(state);
 			foreach (AnimationEvent e in state.clip.events) {
 				bool due = first ? e.time <= 0f : e.time > from && e.time <= state.time;
 				if (due) SendMessage(e.functionName, (object)e.objectReferenceParameter ?? e.stringParameter);
@@ -105,6 +136,17 @@ namespace UnityEngine {
 				if (current == state) current = null;
 			} else if (state.time >= state.clip.length && state.clip.wrapMode == WrapMode.Loop && state.clip.length > 0f) {
 				state.time -= state.clip.length;
+			}
+		}
+
+		/// Applies the clip's curves at its time: a GameObject's "m_IsActive", a Behaviour's "m_Enabled".
+		void Sample (AnimationState state) {
+			foreach (var c in state.clip.curves) {
+				Transform target = c.path == "" ? transform : transform.Find(c.path);
+				if (target == null) continue;
+				bool on = c.curve.Evaluate(state.time) != 0f;
+				if (c.type == typeof(GameObject) && c.property == "m_IsActive") target.gameObject.SetActive(on);
+				else if (c.property == "m_Enabled" && target.GetComponent(c.type) is Behaviour b) b.enabled = on;
 			}
 		}
 	}

@@ -8,25 +8,28 @@ namespace UnityEngine {
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
 		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
 		public static float timeScale = 1f;
 
-		internal static void Reset () { time = deltaTime = unscaledTime = 0f; timeScale = 1f; }
+		internal static void Reset () { time = deltaTime = unscaledTime = unscaledDeltaTime = 0f; timeScale = 1f; }
 		internal static void Advance (float dt) {
 			unscaledTime += dt;
+			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale;
 			time += deltaTime;
 		}
 	}
 
 	public enum KeyCode {
-		None = 0, Return = 13, Escape = 27, Space = 32, KeypadEnter = 271, F1 = 282, F2, F3, F4, F5, F6, F7, F8
+		None = 0, Return = 13, Escape = 27, Space = 32, KeypadEnter = 271, F1 = 282, F2, F3, F4, F5, F6, F7, F8,
+		Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6
 	}
 
 	public static class Input {
 		public static Vector3 mousePosition;
 		public static bool GetKeyDown (KeyCode key) { return World.KeysDown.Contains(key); }
-		// The host's pointer presses reach the UI's events only; no raw mouse button goes down.
-		public static bool GetMouseButtonDown (int button) { return false; }
+		// True for the frame in which the host pressed the button's key (Mouse0 is the left button).
+		public static bool GetMouseButtonDown (int button) { return World.KeysDown.Contains(KeyCode.Mouse0 + button); }
 		/// Host side: the player presses the key for the next frame.
 		public static void Press (KeyCode key) { World.KeysDown.Add(key); }
 	}

@@ -85,7 +85,13 @@ namespace UnityEngine.EventSystems {
 
 		/// Raises every entry of the given kind, as the event system does for a pointer or a key.
 		public void Raise (EventTriggerType type, BaseEventData data) {
-			foreach (Entry e in triggers.Where(e => e.eventID == type).ToList()) e.callback.Invoke(data);
+			foreach (Entry e in triggers.Where(e => e.eventID == type).ToList()) {
+				try {
+					e.callback.Invoke(data);
+				} catch (Exception ex) {
+					World.Report(ex);
+				}
+			}
 		}
 	}
 
@@ -97,7 +103,13 @@ namespace UnityEngine.EventSystems {
 		public static bool Execute<T> (GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler {
 			if (target == null || !target.activeInHierarchy) return false;
 			T[] handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.enabled).ToArray();
-			foreach (T h in handlers) functor(h, eventData);
+			foreach (T h in handlers) {
+				try {
+					functor(h, eventData);
+				} catch (Exception e) {
+					World.Report(e);
+				}
+			}
 			return handlers.Length > 0;
 		}
 	}
@@ -195,7 +207,11 @@ namespace UnityEngine.UI {
 				if (this.value == v) return;
 				this.value = v;
 				if (textComponent != null) textComponent.text = v;
-				onValueChanged.Invoke(v);
+				try {
+					onValueChanged.Invoke(v);
+				} catch (Exception e) {
+					World.Report(e);
+				}
 			}
 		}
 	}

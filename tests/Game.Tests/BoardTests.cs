@@ -178,6 +178,9 @@ public class BoardTests : GameTest {
 		Assert.Equal("toolOff3", ToolSprite(3));
 
 		int fruit = int.Parse(Text("Elemen0/Count"));
+		Run("click Tool0", "key Mouse1");
+		Assert.Null(GameObject.Find("ToolCursor"));
+		Assert.Equal(-1, Logic.GetSelectedTool());
 		Run("click Tool0");
 		Assert.NotNull(GameObject.Find("ToolCursor"));
 		Run("click Button0-0");

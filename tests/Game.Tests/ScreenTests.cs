@@ -48,6 +48,11 @@ public class ScreenTests : GameTest {
 		Assert.Equal("FPS: 29", Get<Text>("FPSCounter/FPSText").text);
 		Run("key F5");
 		Assert.Null(Find("FPSCounter"));
+		// Paused play: the counter still measures real frames.
+		To("Gameplay");
+		Run("wait 4", "key Space", "key F5");
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("FPS: 29", Get<Text>("FPSCounter/FPSText").text);
 	}
 
 	[Fact]
@@ -88,6 +93,8 @@ public class ScreenTests : GameTest {
 		Assert.Equal("STAGECLEAR", string.Concat(letters.Cast<Transform>().Select(t => t.GetComponent<Image>().sprite.name.Substring(6))));
 		Assert.Equal(-175f, ((RectTransform)letters.GetChild(0)).anchoredPosition3D.x);
 		Assert.Equal(35f, ((RectTransform)letters.GetChild(5)).anchoredPosition3D.x);
+		Run("send StageCompleteText TriggerStageComplete");
+		Assert.True(letters.gameObject.activeSelf);
 	}
 
 	[Fact]
@@ -149,6 +156,7 @@ public class ScreenTests : GameTest {
 			xs.Add(line.transform.localPosition.x);
 			Assert.InRange(line.transform.localPosition.x, 0f, Screen.width / 2f);
 			Assert.Contains(line.sprite.name, new[] { "line0", "line1" });
+			if (anim.isPlaying) Assert.True(line.enabled);
 			if (!plays.EndsWith(anim.isPlaying ? "P" : "S")) plays += anim.isPlaying ? "P" : "S";
 		}
 		Assert.True(xs.Count >= 5);
