@@ -85,13 +85,7 @@ namespace UnityEngine.EventSystems {
 
 		/// Raises every entry of the given kind, as the event system does for a pointer or a key.
 		public void Raise (EventTriggerType type, BaseEventData data) {
-			foreach (Entry e in triggers.Where(e => e.eventID == type).ToList()) {
-				try {
-					e.callback.Invoke(data);
-				} catch (Exception ex) {
-					World.Report(ex);
-				}
-			}
+			foreach (Entry e in triggers.Where(e => e.eventID == type).ToList()) World.Guard(() => e.callback.Invoke(data));
 		}
 	}
 
@@ -103,13 +97,7 @@ namespace UnityEngine.EventSystems {
 		public static bool Execute<T> (GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler {
 			if (target == null || !target.activeInHierarchy) return false;
 			T[] handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.enabled).ToArray();
-			foreach (T h in handlers) {
-				try {
-					functor(h, eventData);
-				} catch (Exception e) {
-					World.Report(e);
-				}
-			}
+			foreach (T h in handlers) World.Guard(() => functor(h, eventData));
 			return handlers.Length > 0;
 		}
 	}
@@ -207,11 +195,7 @@ namespace UnityEngine.UI {
 				if (this.value == v) return;
 				this.value = v;
 				if (textComponent != null) textComponent.text = v;
-				try {
-					onValueChanged.Invoke(v);
-				} catch (Exception e) {
-					World.Report(e);
-				}
+				World.Guard(() => onValueChanged.Invoke(v));
 			}
 		}
 	}

@@ -116,9 +116,12 @@ namespace UnityEngine {
 
 		// Messages --------------------------------------------------------------------------
 
-		internal static void Call (Component c, string message) {
+		internal static void Call (Component c, string message) { Guard(() => c.Message(message)); }
+
+		/// Runs a script's code as the engine does: an exception is logged and play goes on.
+		internal static void Guard (Action action) {
 			try {
-				c.Message(message);
+				action();
 			} catch (Exception e) {
 				Report(e);
 			}
@@ -336,11 +339,7 @@ namespace UnityEngine {
 				if (!invokes.Contains(call) || call.at > Time.time) continue;
 				if (call.target == null) { invokes.Remove(call); continue; }
 				if (call.repeat > 0f) call.at += call.repeat; else invokes.Remove(call);
-				try {
-					CallMethod(call.target, call.method, null);
-				} catch (Exception e) {
-					Report(e);
-				}
+				Guard(() => CallMethod(call.target, call.method, null));
 			}
 		}
 
