@@ -63,7 +63,7 @@ namespace UnityEngine {
 			Time.Advance(dt);
 			RunStarts();
 			// Only components started above get Update and LateUpdate this frame, so one list serves both.
-			List<Component> started = Behaviours().Where(c => c.started).OrderBy(c => c.updateOrder).ToList();
+			List<Component> started = Behaviours(c => c.updateOrder).Where(c => c.started).ToList();
 			foreach (Component c in started) {
 				if (Live(c)) Call(c, "Update");
 			}
@@ -76,8 +76,9 @@ namespace UnityEngine {
 			KeysDown.Clear();
 		}
 
-		static List<Component> Behaviours () {
-			return objects.Where(g => !g.destroyed).SelectMany(g => g.components).OrderBy(c => c.order).ToList();
+		/// Every component, in creation order or in the given order.
+		static List<Component> Behaviours (Func<Component, long> order = null) {
+			return objects.Where(g => !g.destroyed).SelectMany(g => g.components).OrderBy(order ?? (c => c.order)).ToList();
 		}
 
 		static bool Live (Component c) {
