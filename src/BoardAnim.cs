@@ -240,7 +240,7 @@ public class BoardAnim : MonoBehaviour {
 	{
 		// Scaling by DeltaTime grows the shake radius from 0 to 0.1 over the duration.
 		Vector2 offsetVec2 = (UnityEngine.Random.insideUnitCircle * 0.1f) * DeltaTime();
-		Vector3 offsetVec3 = new Vector3(offsetVec2.x, offsetVec2.y, startPos.z);
+		Vector3 offsetVec3 = new Vector3(offsetVec2.x, offsetVec2.y, 0);
 		transform.localPosition = startPos + offsetVec3;
 		
 		if (DeltaTime() == 1)
@@ -277,7 +277,7 @@ public class BoardAnim : MonoBehaviour {
 	{
 		enabled = false;
 
-		transform.position = endPos;
+		transform.localPosition = endPos;
 		BoardLogic.Instance.ReportBuildTile();
 	}
 

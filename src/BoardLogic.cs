@@ -407,8 +407,8 @@ public class BoardLogic : MonoBehaviour {
 
 							if (gameManager.unlockedChip.Contains(17)){
 								// Once chip 17 is unlocked, every potion id moves up by one.
-								// GetGoalIndex maps 17 back to 16, so the shifted potion still
-								// counts toward the potion goal.
+								// GetGoalIndex maps 17 and 18 back to 16, so the shifted potion
+								// still counts toward the potion goal.
 								chipId +=1;
 							}
 						}
@@ -2142,15 +2142,14 @@ public class BoardLogic : MonoBehaviour {
 			// are not NA, bubbles or potions, or it never ends.
 			for (int i = 0; i < 5; i++) {
 				Vector2 cPos = new Vector2 ();
-				// Casting to int after the float Random.Range truncates to a column index, which
-				// is always below boardDimension.x.
-				cPos.x = (int)Random.Range (0, boardDimension.x);
-				cPos.y = (int)Random.Range (0, boardDimension.y);
+				// The int Random.Range excludes its maximum, so each index is below the board size.
+				cPos.x = (int)Random.Range (0, (int)boardDimension.x);
+				cPos.y = (int)Random.Range (0, (int)boardDimension.y);
 
 				while (GetTileStatus (cPos) == Status.NA || missilePos.Contains(cPos) || IsBubble(cPos) || IsPotion(cPos)) {
 					cPos = new Vector2 ();
-					cPos.x = (int)Random.Range (0, boardDimension.x);
-					cPos.y = (int)Random.Range (0, boardDimension.y);
+					cPos.x = (int)Random.Range (0, (int)boardDimension.x);
+					cPos.y = (int)Random.Range (0, (int)boardDimension.y);
 		
 				}
 				missilePos.Add(cPos);
@@ -2582,8 +2581,8 @@ public class BoardLogic : MonoBehaviour {
 	}
 
 	int GetGoalIndex(int chipIndex){
-		// Both potion ids count toward the goal entry of 16.
-		if (chipIndex == 17) {
+		// Every potion id counts toward the goal entry of 16.
+		if (chipIndex == 17 || chipIndex == 18) {
 						chipIndex = 16;
 				}
 		for (int i = 0; i < goal.Length; i++) {

@@ -329,8 +329,9 @@ public class ChatControl : MonoBehaviour {
 
 		TextAsset loadedResource = rxText.asset as TextAsset;
 		print(loadedResource.text);
-		// Lines split on the newline only, so a trailing carriage return stays in the text.
-		dialogs = loadedResource.text.Split("\n"[0]);
+		// Lines split on the newline only, so a trailing carriage return stays in the text. Trailing
+		// blank lines at the end of the file are dropped.
+		dialogs = loadedResource.text.TrimEnd().Split("\n"[0]);
 
 
 		characterOnScreen = new List<string>();

@@ -30,6 +30,9 @@ public class ChatTypewriter : MonoBehaviour {
 		selfText.enabled = true;
 		isFinished = false;
 
+		if(typewriterCoroutine != null){
+			StopCoroutine(typewriterCoroutine);
+		}
 		typewriterCoroutine = Typewriting();
 		StartCoroutine(typewriterCoroutine);
 	}

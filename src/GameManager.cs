@@ -79,7 +79,7 @@ public class GameManager : MonoBehaviour {
     void InitUpgradeCosts()
     {
         upgradeCosts = new List<List<float>>();
-        string[] costs = upgradeCostText.text.Split("\n"[0]);
+        string[] costs = upgradeCostText.text.TrimEnd().Split("\n"[0]);
         for(int i = 0; i < costs.Length; i++)
         {
             List<float> tempCosts = new List<float>();
@@ -269,6 +269,9 @@ public class GameManager : MonoBehaviour {
             string blankName = loader.text.Split("\n"[0])[1].Trim();
             print("Blank name is " + blankName);
             pname = blankName;
+        }
+        if(playerList.Contains(pname)){
+            return pname;
         }
         string filePathPlayer = Path.Combine(dataPath, pname + ".sav");
         playerList.Add(pname);
@@ -606,7 +609,7 @@ public class GameManager : MonoBehaviour {
     {
         AudioClip ac;
         int index = Random.Range(0, availableGameplayAudio.Count);
-        while (index == lastgameplayBGMIndex)
+        while (index == lastgameplayBGMIndex && availableGameplayAudio.Count > 1)
         {
             index = Random.Range(0, availableGameplayAudio.Count);
         }

@@ -51,8 +51,8 @@ public class ManaBarControl : MonoBehaviour {
 	}
 	public void SetEnergy(float energy)
 	{
-		// Rounding to three decimals (0.12345 becomes 0.123) lets the per-frame rounded step
-		// compare equal to the target.
+		// Rounded to three decimals (0.12345 becomes 0.123); Update stops on the target once a
+		// step reaches or passes it.
 		float val = Round (energy);
 		targetEnergy = val;
 		enabled = true;
@@ -76,9 +76,9 @@ public class ManaBarControl : MonoBehaviour {
 		}
 		float result = energy + speed;
 		result = Round (result);
-		if (result == targetEnergy)
+		if (speed > 0 ? result >= targetEnergy : result <= targetEnergy)
 		{
-			energy = result;
+			energy = targetEnergy;
 			UpdateEnergy ();
 			enabled = false;
 		}

@@ -70,6 +70,7 @@ public class MovieLineController : MonoBehaviour {
 
 		waitTime = Random.Range (0.0f, maxWaitTime);
 
+		selfImage.enabled = true;
 		selfAnim.Play ();
 	}
 

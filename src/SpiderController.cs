@@ -285,8 +285,10 @@ public class SpiderController : MonoBehaviour {
 	}
 
 	private void EndRun () {
-		// This takes the spider out of both generator lists, so it is never summoned again.
+		// This takes the spider out of both generator lists, so it is never summoned again, and
+		// removes it.
 		generator.RemoveSpider(this.transform);
+		Destroy(gameObject);
 	}
 
 	#endregion

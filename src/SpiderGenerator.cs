@@ -107,8 +107,9 @@ public class SpiderGenerator : MonoBehaviour {
 				callPosIndex[a] = rSwap;
 				callPosIndex[rand] = wSwap;
 			}
-			// Spiders drop one after another; a TriggerSpiders call meanwhile counts only those
-			// already placed.
+			// Spiders drop one after another; each counts as on the board from this call, so a
+			// TriggerSpiders call meanwhile neither passes maxSpider nor takes a waiting spider.
+			OnBoardSpider.AddRange(freeSpider.GetRange(0, spawnCalledSpider));
 			StartCoroutine(SummoningSpider(spawnCalledSpider, freeSpider, callPosIndex));
 		}
 	}
@@ -128,8 +129,6 @@ public class SpiderGenerator : MonoBehaviour {
 
 			//set variabel target pada spiderController
 			thisSpiderC.StartSpider(thisStartPos, thisStartBoardPos);
-			// A spider counts as on the board from its drop, before it lands.
-			OnBoardSpider.Add(thisSpider);
 			// The int overload excludes the maximum, so the wait is 4, 5 or 6 whole seconds.
 			float waitTime = Random.Range(4, 7);
 			yield return new WaitForSeconds(waitTime); //selama 4-6 detik

@@ -114,8 +114,8 @@ public class StageReader : MonoBehaviour {
 	}
 
 	private void ParseTime(string text){
-		// float.Parse follows the current culture's decimal separator.
-		time = float.Parse(text);
+		// The stage text writes decimals with a dot, whatever the machine's culture.
+		time = float.Parse(text, System.Globalization.CultureInfo.InvariantCulture);
 	}
 
 	private void ParseChip(string text){
@@ -146,7 +146,7 @@ public class StageReader : MonoBehaviour {
 		// Format is combo:chance:max.
 		string[] td = text.Split(":"[0]);
 		bubbleCombo = int.Parse(td[0]);
-		bubbleChance = float.Parse(td[1]);
+		bubbleChance = float.Parse(td[1], System.Globalization.CultureInfo.InvariantCulture);
 		maxBubble = int.Parse(td[2]);
 	}
 

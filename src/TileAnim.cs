@@ -498,7 +498,7 @@ public class TileAnim : MonoBehaviour {
 
     public void DriftDown() {
         this.time = 4.5f;
-        // This starts from the last stored startPos, not the current position.
+        this.startPos = this.transform.localPosition;
         this.endPos = this.startPos;
         this.endPos.y -= 20;
         this.endPos.x += 4;
@@ -708,7 +708,7 @@ public class TileAnim : MonoBehaviour {
     {
         Vector3 accepted;
         Vector2 accepted2 = Random.insideUnitCircle * 0.05f * DeltaTime();
-        accepted = new Vector3(accepted2.x, accepted2.y, startPos.z);
+        accepted = new Vector3(accepted2.x, accepted2.y, 0);
         this.transform.localPosition = startPos + accepted;
         if(DeltaTime() == 1)
         {
@@ -902,10 +902,11 @@ public class TileAnim : MonoBehaviour {
     private void Bounce(){
         if(DeltaTime() == 1){
             if(counter > 0){
-                // Every leg after the first goes upward by a quarter of the previous dip, e.g. a
-                // 0.04 dip gives 0.01.
-                float diff = startPos.y - endPos.y;
-                endPos.y = startPos.y + (diff / 4);
+                // Every leg after the first swings to the other side of the cell by a quarter of
+                // the previous swing, e.g. a 0.04 dip gives 0.01 above.
+                float rest = BoardVisualizer.Instance.GetChipPos3(goalPos).y;
+                float diff = rest - endPos.y;
+                endPos.y = rest + (diff / 4);
             }
             else if(counter == 0){
                 endPos = BoardVisualizer.Instance.GetChipPos3(goalPos);
@@ -963,8 +964,7 @@ public class TileAnim : MonoBehaviour {
     }
 
     private Vector3 LinearScale(float delta){
-        // z comes from startPos rather than startScale.
-        Vector3 result = this.startPos;
+        Vector3 result = this.startScale;
         result.x = Mathf.Lerp(this.startScale.x, this.endScale.x, delta);
         result.y = Mathf.Lerp(this.startScale.y, this.endScale.y, delta);
         return result;

@@ -40,11 +40,10 @@ public class ToolEffectControl : MonoBehaviour
 
 	private void StartAnim()
 	{
+		selfAudio.Play ();
 		if (invoker) 
 		{
 			Animator invokerAnim = invoker.GetComponent<Animator> ();
-
-			selfAudio.Play ();
 
 			// Turns on the invoker's Animator if it has one; otherwise the invoker object is
 			// activated.

@@ -167,7 +167,7 @@ public class UpgradeControl : MonoBehaviour {
 		unlockedNames = upgradeUnlocked.text.Split("\n"[0]);
 		// Each upgradeValues line is "progress|cost,cost,...|chip", e.g. "5|10,0,3|2" gives +5%,
 		// costs 10,0,3 and unlocks chip 2; an empty chip field stores -1.
-		string[] upVals = upgradeValues.text.Split("\n"[0]);
+		string[] upVals = upgradeValues.text.TrimEnd().Split("\n"[0]);
 
 		// Tables are indexed globally: upgrade i of chapter c sits at (c-1)*upgradeCount+i.
 		upgradeProgress = new float[upVals.Length];

@@ -25,7 +25,9 @@ public class UpgradeLayer : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		InitVars();
+		if(peopleList == null) {
+			InitVars();
+		}
 	}
 
 	void InitVars() {
@@ -76,8 +78,8 @@ public class UpgradeLayer : MonoBehaviour {
 	/// </summary>
 	public void Upgrade() {
 		// May be called from UpgradeLayerControl.Start before this layer's own Start has run.
-		if(!selfImage) {
-			selfImage = GetComponent<SpriteRenderer>();
+		if(peopleList == null) {
+			InitVars();
 		}
 		if(upgradeType == global::UpgradeType.Showing) {
 			selfImage.enabled = true;
@@ -118,7 +120,7 @@ public class UpgradeLayer : MonoBehaviour {
 		}
 		for(int i=0;i<peopleList.Count;i++) {
 			Transform blinker = peopleList[i].transform.Find("Blinker");
-			if(blinker) {
+			if(blinker && blinker.GetComponent<Animation>()) {
 				Animation anim = blinker.GetComponent<Animation>();
 				anim.clip = anim.GetClip("Blinker");
 				anim.Play();

@@ -101,11 +101,11 @@ public class UpgradeLayerControl : MonoBehaviour {
 
 	void TriggerCircleEffect() {
 		Animation circleEffectAnim = circleEffect.GetComponent<Animation>();
+		circleEffect.gameObject.SetActive(true);
 		if(circleEffectAnim) {
 			circleEffectAnim.Play();
 		} else {
 			print ("Trigger Circle Particles");
-			circleEffect.gameObject.SetActive(true);
 			Invoke ("HideCircleEffect", circleEffectDuration);
 		}
 	}

@@ -385,8 +385,8 @@ public static partial class Scenes {
 		GpAudio(elixir);
 		Add<TileAnim>(elixir);
 		ElixirControl control = Add<ElixirControl>(elixir);
-		control.elixirVoices = new[] { gpSfx, gpSfx };
-		control.elixirSprites = new[] { Blank("elixir0"), Blank("elixir1") };
+		control.elixirVoices = new[] { gpSfx, gpSfx, gpSfx };
+		control.elixirSprites = new[] { Blank("elixir0"), Blank("elixir1"), Blank("elixir2") };
 		GpAudio(Child(elixir, "ElixirBGSound"));
 		Add<Image>(Child(elixir, "ElixirImage"));
 		return elixir.transform;

@@ -95,6 +95,10 @@ public class BoardTests : GameTest {
 		Play(Level("0,1,2", "53,16", "36,1", tile: new string('1', 36), chain: "000000111111" + new string('0', 24),
 			elixir: new string('0', 26) + "1" + new string('0', 9), extra: "\n[BUBBLE]3:100:1"), relaxed: true);
 		Assert.Equal(6, Count("Chains"));
+		// Each tile's build flight ends on its own cell.
+		BoardAnim[] flights = GameObject.Find("CloneBoard").GetComponentsInChildren<BoardAnim>().Where(t => t.name == "TileClone").ToArray();
+		Assert.True(Within(1f, () => flights.All(t => !t.enabled)));
+		Assert.All(flights, t => Assert.Equal(Vector3.zero, t.transform.localPosition));
 		string popped = null;
 		for (int i = 0; i < 40 && (popped == null || GameObject.Find("Goal1/Done") == null); i++) {
 			string bubble = BubbleCell();
@@ -125,6 +129,31 @@ public class BoardTests : GameTest {
 		Settle();
 		Assert.True(Count("Tiles") < 36);
 		Assert.DoesNotContain(GameObject.Find("Effects").transform.Cast<Transform>(), t => t.name.Contains("Tile"));
+
+		// With chip 17 unlocked, an elixir of design 2 (id 18) still counts toward the elixir goal.
+		Play(Level("0,1,2", "16", "1", elixir: new string('0', 26) + "2" + new string('0', 9)), relaxed: true);
+		Manager.unlockedChip.Add(17);
+		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
+		Wait(3f);
+		for (int i = 0; i < 40 && GameObject.Find("Goal0/Done") == null; i++) {
+			Assert.True(Swap());
+			Settle();
+		}
+		Assert.NotNull(GameObject.Find("Goal0/Done"));
+	}
+
+	[Fact]
+	public void StageDecimalsReadAlikeOnEveryCulture () {
+		System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			Play(Level("0,1,2", "0", "99", extra: "\n[BUBBLE]3:12.5:1").Replace("[TIME]90", "[TIME]90.5"));
+		} finally {
+			System.Globalization.CultureInfo.CurrentCulture = culture;
+		}
+		StageReader reader = Object.FindObjectOfType<StageReader>();
+		Assert.Equal(12.5f, reader.GetBoardBubbleChance());
+		Assert.Equal(90.5f, reader.GetBoardTime());
 	}
 
 	[Fact]
@@ -137,9 +166,12 @@ public class BoardTests : GameTest {
 		Assert.NotNull(web);
 		Run("click Button" + web);
 		Assert.False(Chip(web).GetComponent<Animation>().IsPlaying("chipsway"));
-		Wait(4f);
+		// At the web limit the spider runs off towards x 8, and goes.
+		SpiderController runner = Object.FindObjectOfType<SpiderController>();
+		float x = 0f;
+		Assert.True(Within(4f, () => { if (runner != null) x = runner.transform.position.x; return runner == null; }));
 		Assert.Contains("Has Max Web", Out.ToString());
-		Assert.Equal(8f, Object.FindObjectOfType<SpiderController>().transform.position.x);
+		Assert.InRange(x, 7.5f, 8f);
 
 		Run("click Tool0", "click Button" + web);
 		Settle();
@@ -160,6 +192,18 @@ public class BoardTests : GameTest {
 		Assert.True(spider == null);
 		Assert.Equal((silk + 1).ToString(), Text("Elemen4/Count"));
 		Assert.Contains("All Shuffled is Finished", Out.ToString());
+
+		// Two spiders at most: a trigger while the second still waits to drop summons none.
+		Play(Level("0,1,2,3", "0,1", "99,99", extra: "\n[SPIDER]3:2:9:3"), relaxed: true);
+		var generated = (System.Collections.Generic.List<Transform>)typeof(SpiderGenerator)
+			.GetField("OnBoardSpider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+			.GetValue(Object.FindObjectOfType<SpiderGenerator>());
+		Run("send SpiderGenerator TriggerSpiders");
+		Wait(1f);
+		Run("send SpiderGenerator TriggerSpiders");
+		Wait(8f);
+		Assert.Equal(2, generated.Count);
+		Assert.Equal(2, generated.Distinct().Count());
 	}
 
 	static string ToolSprite (int tool) {
@@ -202,6 +246,19 @@ public class BoardTests : GameTest {
 		Assert.Equal(5, Count("Missiles"));
 		Wait(3f);
 		Assert.Equal(0, Count("Missiles"));
+
+		for (int i = 0; i < 10 && ToolSprite(0) == "toolOff0"; i++) {
+			Swap();
+			Settle();
+		}
+		Run("click Tool0", "click Button5-5");
+		Assert.True(Within(0.5f, () => GameObject.Find("ToolEffect0(Clone)").GetComponent<AudioSource>().isPlaying));
+
+		ManaBarControl bar = Object.FindObjectOfType<ManaBarControl>();
+		Object.FindObjectOfType<BoardVisualizer>().UpdateEnergy(0.123f);
+		Wait(3f);
+		Assert.False(bar.enabled);
+		Assert.Equal(55f - 0.123f * 110f, bar.imgRect.anchoredPosition.y, 3);
 	}
 
 	[Fact]

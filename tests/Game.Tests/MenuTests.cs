@@ -84,6 +84,11 @@ public class MenuTests : GameTest {
 		Assert.Contains("NameText: ANN", Out.ToString());
 		Run("key Return");
 		NewPlayer("");
+		// A name that is taken again loads that player's save, and is listed once.
+		Manager.stageIndex = 3;
+		Run("send SceneChanger SavePlayerData PLAYER");
+		NewPlayer("");
+		Assert.Equal(3, Manager.stageIndex);
 		Assert.Equal(new[] { "ANN", "PLAYER" }, Manager.playerList);
 		Assert.Equal("PLAYER", Manager.lastPlayer);
 		Assert.True(File.Exists(Path.Combine(SaveDir, "ANN.sav")));

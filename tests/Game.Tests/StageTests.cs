@@ -178,6 +178,13 @@ public class StageTests : GameTest {
 	}
 
 	[Fact]
+	public void OneGameplayTrackStillPlays () {
+		BootWithPlayer("TESTER");
+		Manager.SetGameplayAudios(Manager.availableGameplayAudio.GetRange(0, 1));
+		Assert.True(System.Threading.Tasks.Task.Run(() => Manager.GetRandomGameplayBGM()).Wait(2000));
+	}
+
+	[Fact]
 	public void UnlockedRichStoneMultipliesTheCountByOnePointFour () {
 		Play(1, 2, false, 7, 17, 18);
 		Run("send Board TriggerShowCompleteWindow");
