@@ -18,11 +18,12 @@ public class BoardTests : GameTest {
 	}
 
 	/// A new player on the given stage text, loaded as the menu's custom stage does.
-	void Play (string level, bool tutorial = false, int seed = 7, bool relaxed = false) {
+	void Play (string level, bool tutorial = false, int seed = 7, bool relaxed = false, int[] unlockedChips = null) {
 		BootWithPlayer("TESTER", seed);
 		Manager.openingMovie = true;
 		Manager.tutorial = tutorial;
 		Manager.relaxed = relaxed;
+		Manager.unlockedChip.AddRange(unlockedChips ?? new int[0]);
 		Manager.stageIndex = 4;
 		Manager.stageText = level;
 		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
@@ -131,10 +132,7 @@ public class BoardTests : GameTest {
 		Assert.DoesNotContain(GameObject.Find("Effects").transform.Cast<Transform>(), t => t.name.Contains("Tile"));
 
 		// With chip 17 unlocked, an elixir of design 2 (id 18) still counts toward the elixir goal.
-		Play(Level("0,1,2", "16", "1", elixir: new string('0', 26) + "2" + new string('0', 9)), relaxed: true);
-		Manager.unlockedChip.Add(17);
-		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
-		Wait(3f);
+		Play(Level("0,1,2", "16", "1", elixir: new string('0', 26) + "2" + new string('0', 9)), relaxed: true, unlockedChips: new[] { 17 });
 		for (int i = 0; i < 40 && GameObject.Find("Goal0/Done") == null; i++) {
 			Assert.True(Swap());
 			Settle();
