@@ -923,8 +923,7 @@ public class BoardVisualizer : MonoBehaviour {
 
         print("Blank Left = " + blankD);
 
-        // In this loop blankR counts empty rows from the bottom up. The name is kept as it is,
-        // even though these are rows.
+        // In this loop blankR counts empty rows from the bottom up.
         for (int j = (int)(boardDimension.y - 1); j >= 0; j--) {
             for (int i = 0; i < boardDimension.x; i++) {
                 int p = design[j, i];

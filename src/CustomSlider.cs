@@ -53,7 +53,7 @@ public class CustomSlider : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Nothing in these files calls this; Update performs the animation instead.
+	/// Nothing calls this; Update performs the animation instead.
 	/// </summary>
 	void UpdateValue() {
 		float step							= 0.1f;

@@ -122,7 +122,7 @@ public static partial class Scenes {
 	}
 
 	/// The pop-up hints of a scene's HintController: the titled and tooltip prefabs and the hint
-	/// list shared by every scene (see the data notes): id h reads line 2h (title) or 2h+1 (tooltip)
+	/// list shared by every scene: id h reads line 2h (title) or 2h+1 (tooltip)
 	/// of Texts/Hints; tooltips point at the tool buttons, the element star and the hint places.
 	static void HintList (HintController hinter, Transform tools, Transform elementStar) {
 		hinter.tutorialPrefab = new[] { TitledHintPrefab(), TooltipPrefab() };

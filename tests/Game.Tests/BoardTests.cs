@@ -1,4 +1,4 @@
-// J8, J9, J10, J13, J14, J19: obstacles, spiders, tools, hints, pause and cheats on the host's Gameplay scene.
+// Obstacles, spiders, tools, hints, pause and cheats on the host's Gameplay scene.
 using System.IO;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// J1-J5: start-up, profiles, options and credits, highscores and the main menu, through the host's
+// Start-up, profiles, options and credits, highscores and the main menu, through the host's
 // "MainMenu" scene.
 using System;
 using System.Diagnostics;

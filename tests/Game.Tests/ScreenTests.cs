@@ -1,4 +1,4 @@
-// J20: the screen helpers, placed by ScreenHelpers.cs, through the host's scenes.
+// The screen helpers, placed by ScreenHelpers.cs, through the host's scenes.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,4 +1,4 @@
-// J6, J7, J11, J12: stage choice, play, win and lose, through the host's Gameplay scene.
+// Stage choice, play, win and lose, through the host's Gameplay scene.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
