@@ -29,7 +29,7 @@ public class BeatingTextCreator : MonoBehaviour {
 		int totalCharacterNumber = line.Length; 
 
 		// when character number is odd, start from the middle character
-		float start = Mathf.Ceil(((float)totalCharacterNumber) / 2.0f) - 1;
+		float start = Mathf.Ceil(totalCharacterNumber / 2.0f) - 1;
 
 		// but if character Number is even, sit at the midpoint.
 		if (totalCharacterNumber % 2 == 0)

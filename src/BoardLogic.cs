@@ -1481,7 +1481,7 @@ public class BoardLogic : MonoBehaviour {
 		// This reads the chip id after the object is cleared. The id is still in the cell, so goal
 		// lookup still works.
 		int cGIndex = GetGoalIndex (GetTileChip (tile));
-		float decIndex = (float)cGIndex;
+		float decIndex = cGIndex;
 		Vector3 goalPos = new Vector3 ();
 
 		if (cGIndex >= 0) {
@@ -1514,7 +1514,7 @@ public class BoardLogic : MonoBehaviour {
 		EraseType eType = chipEraseType[GetTileChip (tile)];
 
 		int cGIndex = GetGoalIndex (GetTileChip (tile));
-		float decIndex = (float)cGIndex;
+		float decIndex = cGIndex;
 		Vector3 goalPos = new Vector3 ();
 
 		boardVisualizer.ReparentEffect (cObj);
@@ -1563,7 +1563,7 @@ public class BoardLogic : MonoBehaviour {
 		// Tile layers count down by one per erase. The visual for the layer being removed is the
 		// one fetched at the old count.
 		SetTileTile (tile, cTile - 1);
-		float decIndex = (float)GetGoalIndex (53);
+		float decIndex = GetGoalIndex (53);
 		boardVisualizer.ReparentEffect (tileTrans.gameObject);
 
 		if (decIndex >= 0) {
@@ -2143,13 +2143,13 @@ public class BoardLogic : MonoBehaviour {
 			for (int i = 0; i < 5; i++) {
 				Vector2 cPos = new Vector2 ();
 				// The int Random.Range excludes its maximum, so each index is below the board size.
-				cPos.x = (int)Random.Range (0, (int)boardDimension.x);
-				cPos.y = (int)Random.Range (0, (int)boardDimension.y);
+				cPos.x = Random.Range (0, (int)boardDimension.x);
+				cPos.y = Random.Range (0, (int)boardDimension.y);
 
 				while (GetTileStatus (cPos) == Status.NA || missilePos.Contains(cPos) || IsBubble(cPos) || IsPotion(cPos)) {
 					cPos = new Vector2 ();
-					cPos.x = (int)Random.Range (0, (int)boardDimension.x);
-					cPos.y = (int)Random.Range (0, (int)boardDimension.y);
+					cPos.x = Random.Range (0, (int)boardDimension.x);
+					cPos.y = Random.Range (0, (int)boardDimension.y);
 		
 				}
 				missilePos.Add(cPos);

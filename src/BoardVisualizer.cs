@@ -224,7 +224,7 @@ public class BoardVisualizer : MonoBehaviour {
     }
 
     private void CreateGoalVisual(int goalIndex, int prefabIndex, Sprite image, int count, Vector3 pos) {
-        Transform goalTrans = (Transform)Instantiate(goalPrefabs[prefabIndex]);
+        Transform goalTrans = Instantiate(goalPrefabs[prefabIndex]);
         goalTrans.SetParent(goalContainer);
         RectTransform gRect = goalTrans.GetComponent<RectTransform>();
         gRect.anchoredPosition3D = pos;
@@ -233,7 +233,7 @@ public class BoardVisualizer : MonoBehaviour {
         Image gSprite = goalTrans.GetChild(0).GetChild(0).GetComponent<Image>();
         gSprite.sprite = image;
         Text gText = goalTrans.GetComponentInChildren<Text>();
-        gText.text = (count).ToString();
+        gText.text = count.ToString();
         goalTrans.gameObject.AddComponent<AudioSource>();
         goalTrans.gameObject.AddComponent<SFXControl>();
     }
@@ -267,8 +267,8 @@ public class BoardVisualizer : MonoBehaviour {
     public void UpdateTimer(float time) {
         Vector2 maskA = new Vector2(22, -15);
         Vector2 maskB = new Vector2(28, 425);
-        Vector2 waveA = new Vector2(16, (192));
-        Vector2 waveB = new Vector2(24, (-233));
+        Vector2 waveA = new Vector2(16, 192);
+        Vector2 waveB = new Vector2(24, -233);
 
         Transform mask = stageTimer.Find("Mask");
         Transform fore = mask.Find("Fore");
@@ -400,7 +400,7 @@ public class BoardVisualizer : MonoBehaviour {
                 int ds = design[y, x];
                 if (ds > 0) {
 
-                    Transform newBackground = (Transform)Instantiate(tilePrefab);
+                    Transform newBackground = Instantiate(tilePrefab);
                     SpriteRenderer newBGSprite = newBackground.GetComponent<SpriteRenderer>();
                     newBackground.name = "BG" + x + "-" + y;
                     newBackground.SetParent(boardBackgroundContainer);
@@ -413,14 +413,14 @@ public class BoardVisualizer : MonoBehaviour {
                     newBGSprite.sprite = backgroundSprites[ds];
 
                     if (ds > 1 && matchEffectPrefab) {
-                        Transform newEffect = (Transform)Instantiate(matchEffectPrefab);
+                        Transform newEffect = Instantiate(matchEffectPrefab);
                         newEffect.name = "Par" + x + "-" + y;
                         newEffect.SetParent(boardParticleContainer);
                         newEffect.localPosition = tilePos3;
                         newEffect.localScale = new Vector3(0.9f, 0.9f);
                     }
 
-                    Transform newBoardClone = (Transform)Instantiate(boardClonePrefab);
+                    Transform newBoardClone = Instantiate(boardClonePrefab);
                     SpriteRenderer newBCSprite = newBoardClone.GetComponent<SpriteRenderer>();
                     newBoardClone.name = "Clone" + x + "-" + y;
                     newBoardClone.SetParent(boardCloneEffect);
@@ -581,7 +581,7 @@ public class BoardVisualizer : MonoBehaviour {
     }
 
     private void CreateBorder(Vector3 tilePos3, int borderType) {
-        Transform border = (Transform)Instantiate(borderPrefab);
+        Transform border = Instantiate(borderPrefab);
         border.SetParent(boardBorderContainer);
         border.localPosition = tilePos3;
         border.localScale = new Vector3(0.9f, 0.9f);
@@ -594,7 +594,7 @@ public class BoardVisualizer : MonoBehaviour {
             for (int y = 0; y < boardDimension.y; y++) {
                 int ds = design[y, x];
                 if (ds > 1) {
-                    Transform tileButton = (Transform)Instantiate(buttonPrefab);
+                    Transform tileButton = Instantiate(buttonPrefab);
                     TileButton tileButtonii = tileButton.GetComponent<TileButton>();
                     Vector2 tileButtonPos = new Vector2(x, y); 
                     tileButton.name = "Button" + x.ToString() + "-" + y.ToString();
@@ -614,7 +614,7 @@ public class BoardVisualizer : MonoBehaviour {
             for (int y = 0; y < boardDimension.y; y++) {
                 int ds = design[y, x];
                 if (ds > 1) {
-                    Transform shine = (Transform)Instantiate(shinePrefab);
+                    Transform shine = Instantiate(shinePrefab);
                     Vector2 shinePos = new Vector2(x, y); 
                     shine.name = "Shine" + x.ToString() + "-" + y.ToString();
                     shine.SetParent(boardShineContainer);
@@ -632,7 +632,7 @@ public class BoardVisualizer : MonoBehaviour {
             for (int y = 0; y < boardDimension.y; y++) {
                 int ds = design[y, x];
                 if (ds > 1) {
-                    Transform tileSelect = (Transform)Instantiate(selectedPrefab);
+                    Transform tileSelect = Instantiate(selectedPrefab);
                     tileSelect.name = "Selected" + x.ToString() + "-" + y.ToString();
                     tileSelect.SetParent(boardSelectedsContainer);
                     Vector2 tileSize = GetTileSize();
@@ -660,7 +660,7 @@ public class BoardVisualizer : MonoBehaviour {
                     }
                     for (int d = sIndex; d < ds + 1; d++) {
                         int order = d - sIndex + 1;
-                        Transform newTile = (Transform)Instantiate(tilePrefab);
+                        Transform newTile = Instantiate(tilePrefab);
                         newTile.gameObject.AddComponent<TileHintAnim>();
                         SpriteRenderer newTileSprite = newTile.GetComponent<SpriteRenderer>();
                         newTile.name = order.ToString() + "Tile" + x.ToString() + "-" + y.ToString();
@@ -690,7 +690,7 @@ public class BoardVisualizer : MonoBehaviour {
                 int ds = design[y, x];
                 if (ds > 0) {
                     for (int d = 0; d < ds; d++) {
-                        Transform newChain = (Transform)Instantiate(tilePrefab);
+                        Transform newChain = Instantiate(tilePrefab);
                         newChain.gameObject.AddComponent<AudioSource>();
                         newChain.gameObject.AddComponent<SFXControl>();
                         SpriteRenderer newChainSprite = newChain.GetComponent<SpriteRenderer>();
@@ -710,7 +710,7 @@ public class BoardVisualizer : MonoBehaviour {
     }
 
     public Transform InitChips(Vector2 pos, int index) {
-        Transform chip = (Transform)Instantiate(tilePrefab);
+        Transform chip = Instantiate(tilePrefab);
         SpriteRenderer chipSprite = chip.GetComponent<SpriteRenderer>();
         chip.name = "Chip" + pos.x + "-" + pos.y;
         chip.SetParent(boardChipsContainer);
@@ -734,7 +734,7 @@ public class BoardVisualizer : MonoBehaviour {
     }
 
     public Transform CreatePotionEffect() {
-        Transform EffectObj = (Transform)Instantiate(potionEffectPrefab);
+        Transform EffectObj = Instantiate(potionEffectPrefab);
         EffectObj.SetParent(boardPotionEffectContainer);
         RectTransform EffectRect = EffectObj.GetComponent<RectTransform>();
         EffectRect.anchoredPosition3D = new Vector3(11f, 35f, 0f);
@@ -760,7 +760,7 @@ public class BoardVisualizer : MonoBehaviour {
     /// positive "added" value turns off the goal-position flag.
     /// </summary>
     public Transform CreateChip(Vector2 pose, Vector2 goalPos, int waitTime, int dropCount, int chipId, float added) {
-        Transform chip = (Transform)Instantiate(tilePrefab);
+        Transform chip = Instantiate(tilePrefab);
         SpriteRenderer chipSprite = chip.GetComponent<SpriteRenderer>();
         chip.name = "Chip" + pose.x + "-" + pose.y;
         chip.SetParent(boardChipsContainer);
@@ -1038,7 +1038,7 @@ public class BoardVisualizer : MonoBehaviour {
     private string ArrayToStr(int[] array) {
         string res = "[";
         for (int i = 0; i < array.Length; i++) {
-            res += string.Empty + array[i];
+            res += array[i];
             if (i < array.Length - 1) {
                 res += ",";
             }
@@ -1076,7 +1076,7 @@ public class BoardVisualizer : MonoBehaviour {
     private void LaunchMissile(Vector2 missiledPos, float delay) {
         print("Missiled : " + missiledPos + " start in " + delay);
 
-        Transform tMissile =(Transform) Instantiate(missilePrefab);
+        Transform tMissile = Instantiate(missilePrefab);
         RectTransform mRect = tMissile.GetComponent<RectTransform>();
         MissileControl mControl = tMissile.GetComponent<MissileControl>();
         Transform cloneTrans = GetCloneObj( missiledPos ).transform;
@@ -1112,7 +1112,7 @@ public class BoardVisualizer : MonoBehaviour {
                     int chip = tileData[x, y].chipId;
 
                     if (t > 0) {
-                        Transform newTileClone = (Transform)Instantiate(boardClonePrefab);
+                        Transform newTileClone = Instantiate(boardClonePrefab);
                         SpriteRenderer newTSprite = newTileClone.GetComponent<SpriteRenderer>();
                         newTileClone.name = "TileClone";
                         newTSprite.sortingOrder = 1;
@@ -1126,7 +1126,7 @@ public class BoardVisualizer : MonoBehaviour {
                     }
                     
                     if( chip >= 0 ){
-                        Transform newChipClone = (Transform)Instantiate(boardClonePrefab);
+                        Transform newChipClone = Instantiate(boardClonePrefab);
                         SpriteRenderer newCSprite = newChipClone.GetComponent<SpriteRenderer>();
                         newChipClone.name = "ChipClone";
                         newCSprite.sortingOrder = 2;
@@ -1139,7 +1139,7 @@ public class BoardVisualizer : MonoBehaviour {
                         if (chip == 100) {
                             chip = availableChips[0];
                             Sprite bubbleSprite = tilePrefab.GetChild(1).GetComponent<SpriteRenderer>().sprite;
-                            Transform newBubbleClone = (Transform)Instantiate(boardClonePrefab);
+                            Transform newBubbleClone = Instantiate(boardClonePrefab);
                             SpriteRenderer newBSprite = newBubbleClone.GetComponent<SpriteRenderer>();
                             newBubbleClone.name = "BubbleClone";
                             newBSprite.sortingOrder = 3;
@@ -1156,7 +1156,7 @@ public class BoardVisualizer : MonoBehaviour {
 
                     if (c > 0) {
                         for (int i = 0; i < c; i++) {
-                            Transform newChainClone = (Transform)Instantiate(boardClonePrefab);
+                            Transform newChainClone = Instantiate(boardClonePrefab);
                             SpriteRenderer newChainSprite = newChainClone.GetComponent<SpriteRenderer>();
                             newChainClone.name = "ChainClone";
                             newChainSprite.sortingOrder = 4;
@@ -1302,7 +1302,7 @@ public class BoardVisualizer : MonoBehaviour {
     public void CreateMatchObj(Vector2 pose, int matchNumber) {
         Vector3 defaultScl = matchXPrefab.localScale;
         Vector3 mPos = GetChipPos3(pose);
-        Transform matchObj = (Transform)Instantiate(matchXPrefab);
+        Transform matchObj = Instantiate(matchXPrefab);
         MatchControl mControl = matchObj.GetComponent<MatchControl>();
         matchObj.SetParent(BoardEffectsContainer);
         matchObj.localScale = defaultScl;
@@ -1311,9 +1311,9 @@ public class BoardVisualizer : MonoBehaviour {
     }
 
     public void CreateMatchBonus(int matchIndex) {
-        Vector2 defaultScl = (Vector2)matchBonusPrefab.localScale;
+        Vector2 defaultScl = matchBonusPrefab.localScale;
         Vector3 defaultPos = matchBonusPrefab.GetComponent<RectTransform>().anchoredPosition3D;
-        Transform matchObj = (Transform)Instantiate(matchBonusPrefab);
+        Transform matchObj = Instantiate(matchBonusPrefab);
         RectTransform matchRect = matchObj.GetComponent<RectTransform>();
         BonusControl mControl = matchObj.GetComponent<BonusControl>();
         matchObj.SetParent(energyCentral);
@@ -1539,7 +1539,7 @@ public class BoardVisualizer : MonoBehaviour {
         waitTime = 0f;
         if (toolEffect[toolIndex]) {
             Vector3 defaultScale = toolEffect[toolIndex].localScale;
-            Transform toolEffectInstance = (Transform)Instantiate(toolEffect[toolIndex]);
+            Transform toolEffectInstance = Instantiate(toolEffect[toolIndex]);
             Vector3 tPos = GetChipTPos(pos);
             toolEffectInstance.SetParent(toolEffectContainer); 
             toolEffectInstance.localScale = defaultScale;
@@ -1644,7 +1644,7 @@ public class BoardVisualizer : MonoBehaviour {
     public Vector2 GetBoardCenter() {
         Vector2 res = new Vector2();
         int btAlive = boardButtonContainer.childCount;
-        Transform btnObj = boardButtonContainer.GetChild((btAlive / 2));
+        Transform btnObj = boardButtonContainer.GetChild(btAlive / 2);
         string res1 = btnObj.name;
         string res2 = res1.Substring(6);
         print(res2);
@@ -1720,7 +1720,7 @@ public class BoardVisualizer : MonoBehaviour {
     /// chapterIndex is 1-based.
     /// </summary>
     public void SetGameplayBG(int chapterIndex) {
-        Transform bgPref = (Transform)Instantiate(gameplayBackgrounds[chapterIndex - 1]);
+        Transform bgPref = Instantiate(gameplayBackgrounds[chapterIndex - 1]);
         bgPref.SetParent(gameplayBGContainer);
         bgPref.position = Vector3.zero;
         bgPref.localScale = Vector3.one;
@@ -1814,7 +1814,7 @@ public class BoardVisualizer : MonoBehaviour {
     }
 
     public void AddWeb(Transform tileTrans) {
-        Transform newWebTrans = (Transform)Instantiate(webPrefab);
+        Transform newWebTrans = Instantiate(webPrefab);
         newWebTrans.SetParent(tileTrans);
         newWebTrans.localPosition = Vector3.zero;
         newWebTrans.localScale = Vector3.one;

@@ -29,7 +29,7 @@ public class ChatCharaAnim : MonoBehaviour {
 		minAngle = -(ranAngleMin/1000f);
 		maxAngle = ranAngleMax/1000f;
 		incSpeed = ranRotpsMin/1000f;
-		decSpeed = -(int)ranRotpsMax/1000f;
+		decSpeed = -ranRotpsMax/1000f;
 		dec = true;
 		// Roughly half of the instances start by rotating down, so they don't sway in step.
 		if(Random.Range(0,100) > 50){

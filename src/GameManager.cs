@@ -115,8 +115,8 @@ public class GameManager : MonoBehaviour {
     public void SetOptimalScreenSize()
     {
         print("Screen Size = " + Screen.width + "," + Screen.height);
-        Vector2 optimalScreen = new Vector2(0.75f * (float) Screen.currentResolution.width,
-                                            0.75f * (float) Screen.currentResolution.height);
+        Vector2 optimalScreen = new Vector2(0.75f * Screen.currentResolution.width,
+                                            0.75f * Screen.currentResolution.height);
         print(Screen.currentResolution);
         print("Optimal Screen (float) : " + optimalScreen);
         print("Optimal Screen (int) : " + (int)optimalScreen.x + "," + (int)optimalScreen.y);

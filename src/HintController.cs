@@ -116,7 +116,7 @@ public class HintController : MonoBehaviour
                         break;
                 }
             }
-            Transform tutor = (Transform)Instantiate(tutorialP);
+            Transform tutor = Instantiate(tutorialP);
             RectTransform tutorR = tutor.GetComponent<RectTransform>();
 
 

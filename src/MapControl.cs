@@ -65,7 +65,7 @@ public class MapControl : MonoBehaviour
 			} else {
 				stamp = clearStamp;
 			} 
-			Transform instance = Instantiate (stamp) as Transform;
+			Transform instance = Instantiate (stamp);
 			RectTransform instRTrans = instance.GetComponent<RectTransform> ();
 			instance.SetParent (stateContainer.GetChild (i));
 			// Scale and position are reset after parenting so the stamp sits at the slot origin.

@@ -191,7 +191,7 @@ public class SpiderController : MonoBehaviour {
 
 	//selanjutnya Jatuh
 	private void StartFallingDead(){
-		Transform obj = (Transform)Instantiate(dropParticle);
+		Transform obj = Instantiate(dropParticle);
 		obj.SetParent(transform);
 		obj.localPosition = Vector3.zero;
 		obj.localScale = Vector3.one;

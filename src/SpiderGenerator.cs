@@ -41,7 +41,7 @@ public class SpiderGenerator : MonoBehaviour {
 
 	//menginstantiate spider
 	private Transform InstantiateSpider(){
-		Transform t = (Transform)Instantiate(spiderPrefab);
+		Transform t = Instantiate(spiderPrefab);
 		SpiderController sc = t.GetComponent<SpiderController>();
 		//panggil fungsi init pada spiderController (baru) untuk menginisiasi variabel awal spider
 		float runX = spiderRunTarget.transform.position.x;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using BrateLor.ParticleSystems.Demos;
 using System.Collections;
 
 /// <summary>
@@ -139,10 +140,10 @@ public class TileAnim : MonoBehaviour {
         if(!isElixir)
         {
             Transform selfHL = this.transform.Find("HL");
-            if((bool)selfHL)
+            if(selfHL)
             {
                 SpriteRenderer HLImage = selfHL.GetComponent<SpriteRenderer>();
-                if((bool)HLImage)
+                if(HLImage)
                 {
                     Color col = HLImage.color;
                     col.a = 0;
@@ -386,7 +387,7 @@ public class TileAnim : MonoBehaviour {
   
     public void Bouncing(){
         if ( this.dropParticle ) {
-            Transform particle = Instantiate( this.dropParticle ) as Transform;
+            Transform particle = Instantiate( this.dropParticle );
             particle.SetParent( this.transform );
             particle.localPosition = Vector3.zero;
 				particle.localScale = Vector3.one;
@@ -461,8 +462,8 @@ public class TileAnim : MonoBehaviour {
 
     public void ToGoal( Vector3 positione ){
         if ( this.trailParticle ) {
-            Transform particle = Instantiate( this.trailParticle ) as Transform;
-            BrateLor.ParticleSystems.Demos.MouseFollow partMatch = particle.GetComponent<BrateLor.ParticleSystems.Demos.MouseFollow>();
+            Transform particle = Instantiate( this.trailParticle );
+            MouseFollow partMatch = particle.GetComponent<MouseFollow>();
             // A trail that follows the chip is parented to the board effects container, so it is
             // not destroyed with the chip. Any other trail is attached directly to the chip.
             if(partMatch)

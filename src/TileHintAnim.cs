@@ -60,7 +60,7 @@ public class TileHintAnim : MonoBehaviour
 
 	Vector3 LinearRot(float delta)
 	{
-		return new Vector3 (0, 0, 0) { z = Mathf.Lerp (startRot, endRot, delta) };
+		return new Vector3 (0, 0, Mathf.Lerp (startRot, endRot, delta));
 	}
 
 }

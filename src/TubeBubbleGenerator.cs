@@ -44,7 +44,7 @@ public class TubeBubbleGenerator : MonoBehaviour
 		{
 			float xRand = Random.Range (-generatePosLength, generatePosLength);
 
-			Transform bubble = (Transform)Instantiate (bubblePrefab);
+			Transform bubble = Instantiate (bubblePrefab);
 			int siblingIndex = border.GetSiblingIndex ();
 
 			//Set Parent

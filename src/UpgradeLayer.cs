@@ -60,7 +60,7 @@ public class UpgradeLayer : MonoBehaviour {
 		}
 
 		//Hiding upgrade emerged this and inactive children
-		if(upgradeType == global::UpgradeType.Showing) {
+		if(upgradeType == UpgradeType.Showing) {
 			selfImage.enabled = false;
 		} else {
 			selfImage.enabled = true;
@@ -81,7 +81,7 @@ public class UpgradeLayer : MonoBehaviour {
 		if(peopleList == null) {
 			InitVars();
 		}
-		if(upgradeType == global::UpgradeType.Showing) {
+		if(upgradeType == UpgradeType.Showing) {
 			selfImage.enabled = true;
 		} else {
 			selfImage.enabled = false;
@@ -131,7 +131,7 @@ public class UpgradeLayer : MonoBehaviour {
 		Invoke("PlayUpgradeAudio", 2.0f);
 
 		//Blink if this upgrade is shown type
-		if(upgradeType == global::UpgradeType.Showing) {
+		if(upgradeType == UpgradeType.Showing) {
 			Animation blink = GetComponent<Animation>();
 			blink.Play("UpgradeBlink", PlayMode.StopAll);
 		}
