@@ -122,20 +122,6 @@ public class BoardAnim : MonoBehaviour {
 		float dirX = goalPos.x - startPos.x;
 		float dirY = goalPos.y - startPos.y;
 
-		float sgn = Mathf.Sign(dirX);
-		float sgnY = Mathf.Sign(dirY);
-		float dist = Vector3.Distance(goalPos, startPos);
-
-		if (sgn == 0)
-		{
-			sgn = 1;
-		}
-
-		if (sgnY == 0)
-		{
-			sgnY = -1;
-		}
-
 		Vector2 dir = new Vector2(-dirX, -dirY);
 		// If the piece sits exactly on goalPos, Normalize yields zero and the piece does not move
 		// outward.

@@ -926,7 +926,6 @@ public class BoardLogic : MonoBehaviour {
 	}
 
 	public void ReportAnimGoalElixir(float etype){
-		int pGIndex = GetGoalIndex(16);
 		UpdateGoal(16,1);
 	}
 
@@ -1523,7 +1522,6 @@ public class BoardLogic : MonoBehaviour {
 			//Potion
 			if (IsPotion(tile)){
 				eType = EraseType.POTION;
-				RectTransform imgRect = cObj.GetComponent<RectTransform>();
 
 				goalPos = cObj.transform.position;
 				// The potion's own object is destroyed and a separate elixir effect object is
@@ -1805,7 +1803,6 @@ public class BoardLogic : MonoBehaviour {
 	}
 
 	void InitSpiderPos(){
-		int iteration = 0;
 		List<Vector2> spiderInitPosList = new List<Vector2> ();
 		List<Vector3> spiderInitPosList3 = new List<Vector3> ();
 

@@ -615,7 +615,6 @@ public class BoardVisualizer : MonoBehaviour {
                 int ds = design[y, x];
                 if (ds > 1) {
                     Transform shine = Instantiate(shinePrefab);
-                    Vector2 shinePos = new Vector2(x, y); 
                     shine.name = "Shine" + x.ToString() + "-" + y.ToString();
                     shine.SetParent(boardShineContainer);
                     Vector2 tileSize = GetTileSize();
@@ -777,7 +776,6 @@ public class BoardVisualizer : MonoBehaviour {
         }
         Color newColor = new Color(1f, 1f, 1f, 0f);
         chipSprite.color = newColor;
-        chip = chip.transform;
         TileAnim tAnim = chip.GetComponent<TileAnim>();
         bool nGoalPos = true;
 

@@ -164,7 +164,6 @@ public class ChatControl : MonoBehaviour {
 						if(cdMem != string.Empty){
 							string fullCode = cdMem + (isSpecifyChara+1).ToString();
 							int charObjIndex = characterOnScreen.IndexOf(fullCode);
-							Transform characterOut = characterObj[charObjIndex];
 							Animator charaAnim = characterObj[charObjIndex].GetComponentInChildren<Animator>();
 							if(charaAnim){
 								charaAnim.SetTrigger("fadeout");
@@ -173,7 +172,6 @@ public class ChatControl : MonoBehaviour {
 
 						//FADE IN CHARA
 						int currCharacterId = characterOnScreen.IndexOf(speakerCode);
-						Transform characterIn = characterObj[currCharacterId];
 						Animator charaAnim2 = characterObj[currCharacterId].GetComponentInChildren<Animator>();
 						if(charaAnim2){
 							charaAnim2.enabled = true;
@@ -305,7 +303,6 @@ public class ChatControl : MonoBehaviour {
 				print("CharaCode: "+fullCode);
 				print("curIdx "+charObjIndex);
 				if(charObjIndex >= 0){
-					Transform characterOut = characterObj[charObjIndex];
 					Animator charaAnim = characterObj[charObjIndex].GetComponentInChildren<Animator>();
 					charaAnim.SetTrigger("fadeout");
 				}
@@ -380,7 +377,6 @@ public class ChatControl : MonoBehaviour {
 			chara.SetParent(parentTr);
 			chara.localPosition = Vector3.zero;
 			chara.localScale = Vector3.one;
-			Animator charaAnim = chara.GetComponentInChildren<Animator>();
 			// Sibling 0 puts the new portrait first among the slot's children.
 			chara.SetSiblingIndex(0);
 			characterObj.Add(chara);

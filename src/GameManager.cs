@@ -344,8 +344,7 @@ public class GameManager : MonoBehaviour {
         bool current = Screen.fullScreen;
         if(prefs != current)
         {
-            Vector2 newRes;
-            newRes = new Vector2();
+            Vector2 newRes = new Vector2();
             if (prefs)
             {
                 newRes.x = Screen.currentResolution.width;
@@ -607,15 +606,13 @@ public class GameManager : MonoBehaviour {
 
     public AudioClip GetRandomGameplayBGM()
     {
-        AudioClip ac;
         int index = Random.Range(0, availableGameplayAudio.Count);
         while (index == lastgameplayBGMIndex && availableGameplayAudio.Count > 1)
         {
             index = Random.Range(0, availableGameplayAudio.Count);
         }
         lastgameplayBGMIndex = index;
-        ac = availableGameplayAudio[index];
-        return ac;
+        return availableGameplayAudio[index];
     }
 
     public void PlayBGM(AudioClip audio, bool loop = true)

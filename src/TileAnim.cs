@@ -85,8 +85,6 @@ public class TileAnim : MonoBehaviour {
         Animation insideAnim = selfInside.GetComponent<Animation>();
         SpriteRenderer insideImage = selfInside.GetComponent<SpriteRenderer>();
         selfInside.localScale = Vector3.one;
-        Color col = Color.white;
-        col.a = 0;
         // The inner copy shows the chip's current sprite drawn with the shine material.
         insideImage.sprite = selfImage.sprite;
         insideImage.material = elixirShineMaterial;
@@ -397,7 +395,6 @@ public class TileAnim : MonoBehaviour {
         this.selfAudio.loop = false;
         this.selfRigid = this.GetComponent<Rigidbody2D>();
         Vector2 forceToAdd = new Vector2( -50, 40 );
-        Vector3 chipRot = this.transform.localEulerAngles;
         float torqueToAdd = -10;
         // Picks a nonzero integer from -4 to 4, which sets the sideways strength and sign of the
         // push.
@@ -707,9 +704,8 @@ public class TileAnim : MonoBehaviour {
 
     private void VibrateUpdate()
     {
-        Vector3 accepted;
         Vector2 accepted2 = Random.insideUnitCircle * 0.05f * DeltaTime();
-        accepted = new Vector3(accepted2.x, accepted2.y, 0);
+        Vector3 accepted = new Vector3(accepted2.x, accepted2.y, 0);
         this.transform.localPosition = startPos + accepted;
         if(DeltaTime() == 1)
         {
@@ -857,8 +853,7 @@ public class TileAnim : MonoBehaviour {
 
     private Vector2 GetSelfPos(){
         string name = this.name;
-        Vector2 selfGoal;
-        selfGoal = new Vector2();
+        Vector2 selfGoal = new Vector2();
         name = name.Replace("Chip", string.Empty);
         // Splits into at most two parts at the first '-'. A negative x would break the parse.
         string[] poses = name.Split(new char[] { '-' }, 2);
