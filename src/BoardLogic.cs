@@ -783,14 +783,14 @@ public class BoardLogic : MonoBehaviour {
 	/// complete adds 60 points.
 	/// </summary>
 	bool IsPotionComplete(Vector2 pos){
-		Vector2 upPos = pos;
-		upPos.y += 1;
+		Vector2 downPos = pos;
+		downPos.y += 1;
 
 		bool complete = false;
-		if (upPos.y >= boardDimension.y)
+		if (downPos.y >= boardDimension.y)
 		{
 			complete = true;
-		}else if (GetTileStatus(upPos) == Status.NA){
+		}else if (GetTileStatus(downPos) == Status.NA){
 			complete = true;
 		}
 
@@ -1012,9 +1012,9 @@ public class BoardLogic : MonoBehaviour {
 		// The cell now belongs to another object, so this chip keeps falling by one more row.
 		if (cTransObj != thisTrans){
 			TileAnim tileAnim = thisTrans.GetComponent<TileAnim>();
-			Vector2 upPos = tilePos;
-			upPos.y += 1;
-			tileAnim.Drop(upPos);
+			Vector2 downPos = tilePos;
+			downPos.y += 1;
+			tileAnim.Drop(downPos);
 		}else{
 			SetTileStatus(tilePos, Status.READY);
 			// ShakeColumn runs only once the whole column is READY. That also triggers a full
@@ -1617,15 +1617,15 @@ public class BoardLogic : MonoBehaviour {
 
 			int chipId = GetTileChip(dPos);
 			bool replaceWeb = GetTileWebbed(dPos);
-			Vector2 upPos = dPos;
-			upPos.y+=1;
+			Vector2 downPos = dPos;
+			downPos.y+=1;
 
 			if (GetTileStatus(dPos) != Status.DROPPING){
-				tileAnim.Drop(upPos);
+				tileAnim.Drop(downPos);
 			}
 			SetTileStatus(historyPos,Status.DROPPING);
-			SetTileChip(upPos,chipId);
-			SetTileWebbed(upPos,replaceWeb);
+			SetTileChip(downPos,chipId);
+			SetTileWebbed(downPos,replaceWeb);
 
 			// Each collected object is stored one cell further down, stepping up from the erased
 			// cell. The first object above the gap takes the erased cell, and so on.
@@ -2429,8 +2429,8 @@ public class BoardLogic : MonoBehaviour {
 		Invoke ("CompleteWindowOKPressed", 15f);
 		
 		stageCompleted = true;
-		StageCompleteTrigger tile = GetComponentInChildren<StageCompleteTrigger>();
-		tile.TriggerStageComplete();
+		StageCompleteTrigger trigger = GetComponentInChildren<StageCompleteTrigger>();
+		trigger.TriggerStageComplete();
 		GameManager.Instance.PlayBGM(stageCompleteMusic,false);
 		BoardVisualizer.Instance.ForceCloseAllHint();
 	}
@@ -2453,14 +2453,14 @@ public class BoardLogic : MonoBehaviour {
 		int roundedTime = (int)Mathf.Ceil (boardReader.GetBoardTime ());
 		// Star thresholds are 65% and 40% of the stage time, rounded up. With 120 seconds,
 		// finishing under 78 gives 2 stars and under 48 gives 3. Anything else gives 1.
-		int threeStarTime = (int)Mathf.Ceil(0.65f*roundedTime);
-		int fourStarTime = (int)Mathf.Ceil (0.40f*roundedTime);
+		int twoStarTime = (int)Mathf.Ceil(0.65f*roundedTime);
+		int threeStarTime = (int)Mathf.Ceil (0.40f*roundedTime);
 		boardTime = boardTimer.GetStageTime ();
 		starCount = 1;
 		
-		if (	boardTime < threeStarTime){
+		if (	boardTime < twoStarTime){
 			starCount = 2;
-			if (boardTime < fourStarTime){
+			if (boardTime < threeStarTime){
 				starCount = 3;
 			}
 		}
@@ -3864,12 +3864,12 @@ public class BoardLogic : MonoBehaviour {
 		return false;
 	}
 
-	Vector3 GetMatchHint(int column){
+	Vector3 GetMatchHint(int row){
 		Vector3 ret = new Vector3(-1,-1,-1);
 		for (int i=0; i < boardDimension.x; i++){
-			// The argument is used as the y of a row. The scan runs across x. A right-swap hint
+			// The scan runs across x along the row. A right-swap hint
 			// stops the scan at once, while a down-swap hint can be replaced by a later one.
-			Vector2 cPos = new Vector2(i,column);
+			Vector2 cPos = new Vector2(i,row);
 			Status cStatus = GetTileStatus(cPos);
 			if (cStatus == Status.READY){
 				if (GetTileChain(cPos) == 0){
@@ -3900,25 +3900,25 @@ public class BoardLogic : MonoBehaviour {
 
 	public void TriggerMatchHint(){
 		if (!shuffled){
-			List<int> columnVisited = new List<int> ();
+			List<int> rowVisited = new List<int> ();
 			for (int i=0; i < boardDimension.y;i++){
-				columnVisited.Add(i);
+				rowVisited.Add(i);
 			}
 			
-			for (int i=0; i< columnVisited.Count; i++){
+			for (int i=0; i< rowVisited.Count; i++){
 				// Each slot is exchanged with a random slot, so rows are searched in a random
 				// order.
 				int ran = Random.Range(0,(int)boardDimension.y);
 				if (ran != i ){
-					int temp = columnVisited[ran];
-					columnVisited[ran] = columnVisited[i];
-					columnVisited[i] = temp;
+					int temp = rowVisited[ran];
+					rowVisited[ran] = rowVisited[i];
+					rowVisited[i] = temp;
 				}
 			}
 			
 			Vector3 toBeHinted = new Vector3(-1,-1,-1);
-			for (int i=0; i < columnVisited.Count; i++){
-				Vector3 cHint = GetMatchHint(columnVisited[i]);
+			for (int i=0; i < rowVisited.Count; i++){
+				Vector3 cHint = GetMatchHint(rowVisited[i]);
 				
 				if (cHint != new Vector3(-1,-1,-1)){
 					Vector2 otherCHint;

@@ -756,7 +756,7 @@ public class BoardVisualizer : MonoBehaviour {
     /// <summary>
     /// Id 100 is a bubble, which cycles through the available chip sprites, so SetAvailableChips
     /// must be called first. The chip starts fully transparent and appears through TileAnim. A
-    /// positive "added" value turns off the goal-position flag.
+    /// positive "added" value leaves the drop to be started later.
     /// </summary>
     public Transform CreateChip(Vector2 pose, Vector2 goalPos, int waitTime, int dropCount, int chipId, float added) {
         Transform chip = Instantiate(tilePrefab);
@@ -777,13 +777,13 @@ public class BoardVisualizer : MonoBehaviour {
         Color newColor = new Color(1f, 1f, 1f, 0f);
         chipSprite.color = newColor;
         TileAnim tAnim = chip.GetComponent<TileAnim>();
-        bool nGoalPos = true;
+        bool autoStart = true;
 
         if (added > 0) {
-            nGoalPos = false;
+            autoStart = false;
         }
 
-        tAnim.AutoAppearAndDrop(pose, goalPos, waitTime, dropCount, nGoalPos);
+        tAnim.AutoAppearAndDrop(pose, goalPos, waitTime, dropCount, autoStart);
         return chip;
     }
 
@@ -1643,12 +1643,12 @@ public class BoardVisualizer : MonoBehaviour {
         Vector2 res = new Vector2();
         int btAlive = boardButtonContainer.childCount;
         Transform btnObj = boardButtonContainer.GetChild(btAlive / 2);
-        string res1 = btnObj.name;
-        string res2 = res1.Substring(6);
-        print(res2);
-        string[] res3 = res2.Split('-');
-        res.x = float.Parse(res3[0]);
-        res.y = float.Parse(res3[1]);
+        string btnName = btnObj.name;
+        string posText = btnName.Substring(6);
+        print(posText);
+        string[] posArg = posText.Split('-');
+        res.x = float.Parse(posArg[0]);
+        res.y = float.Parse(posArg[1]);
         print(res);
         return res;
     }
