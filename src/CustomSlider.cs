@@ -61,9 +61,9 @@ public class CustomSlider : MonoBehaviour {
 			step							*= -1;
 		if (targetValue == value)
 			step							*= 0;
-		float num							= value + step;
-		if (num == targetValue) {
-			value							= num;
+		float nextValue						= value + step;
+		if (nextValue == targetValue) {
+			value							= nextValue;
 			UpdateValueUI();
 			CancelInvoke();
 		}
@@ -84,14 +84,14 @@ public class CustomSlider : MonoBehaviour {
 			step							*= -1;
 		if (value == targetValue)
 			step							*= 0;
-		float num							= value + step;
+		float nextValue						= value + step;
 		// Rounding to two decimals absorbs the error from adding 0.1 repeatedly, so the exact
 		// comparison below can succeed and stop the animation.
-		num									*= 100;
-		num									= Mathf.Round (num);
-		num									/= 100;
-		if (num == targetValue) {
-			value							= num;
+		nextValue							*= 100;
+		nextValue							= Mathf.Round (nextValue);
+		nextValue							/= 100;
+		if (nextValue == targetValue) {
+			value							= nextValue;
 			UpdateValueUI();
 			enabled							= false;
 		}

@@ -3,7 +3,7 @@ public enum DialogBoxType {
 }
 
 /// <summary>
-/// Ways a play session can end.
+/// A spider's current move; picks what runs when the move ends.
 /// </summary>
 public enum EndProcessType {
 	Anchoring=0, Move, Fall, Run, Dead

@@ -131,24 +131,24 @@ public class StoryControl : MonoBehaviour
         //Max is 90 Letters
         List<string> lines = new List<string>();
         string[] words = lineText.Split(' ');
-        string lastDelete = string.Empty;
+        string currentLine = string.Empty;
 
         for (int i = 0; i < words.Length; i++) {
-            string previousLine = lastDelete;
-            lastDelete = lastDelete +  words[i];
-            if (lastDelete.Length > maxLetterNumber) {
+            string previousLine = currentLine;
+            currentLine = currentLine +  words[i];
+            if (currentLine.Length > maxLetterNumber) {
                 // The first word of the text is checked against an empty previous line, so an
                 // over-long first word adds an empty line.
                 lines.Add(previousLine.TrimEnd(' '));
-                lastDelete = words[i];
+                currentLine = words[i];
             }
-            lastDelete += " ";
+            currentLine += " ";
         }
         
         //Last Sentence
-        if (lastDelete != string.Empty) {
-            lastDelete = lastDelete.TrimEnd(' ');
-            lines.Add(lastDelete);
+        if (currentLine != string.Empty) {
+            currentLine = currentLine.TrimEnd(' ');
+            lines.Add(currentLine);
         }
         
         return lines.ToArray();
@@ -167,14 +167,14 @@ public class StoryControl : MonoBehaviour
     private void InitializeImages()
     {
         for (int i = 0; i < images.Length; i++) {
-            Transform retro = Instantiate(images[i]);
-            retro.name = "Story" + i;
-            retro.SetParent(imageContainer);
-            retro.localScale = Vector3.one;
-            retro.localPosition = Vector3.zero;
+            Transform storyImage = Instantiate(images[i]);
+            storyImage.name = "Story" + i;
+            storyImage.SetParent(imageContainer);
+            storyImage.localScale = Vector3.one;
+            storyImage.localPosition = Vector3.zero;
             // Each new image goes to sibling index 0 and is hidden until its step.
-            retro.SetSiblingIndex(0);
-            retro.gameObject.SetActive(false);
+            storyImage.SetSiblingIndex(0);
+            storyImage.gameObject.SetActive(false);
         }
     }
 

@@ -27,14 +27,14 @@ public class TileButton : MonoBehaviour {
         entryDownL.callback.AddListener(
             (data) => { this.ButtonPressed((PointerEventData)data); });
 
-        EventTrigger.Entry entryOnl = new EventTrigger.Entry();
-        entryOnl.eventID = EventTriggerType.PointerEnter;
-        entryOnl.callback.AddListener(
+        EventTrigger.Entry entryEnter = new EventTrigger.Entry();
+        entryEnter.eventID = EventTriggerType.PointerEnter;
+        entryEnter.callback.AddListener(
             (data) => { this.CursorEnter((PointerEventData)data); });
 
-        EventTrigger.Entry entryDownR = new EventTrigger.Entry();
-        entryDownR.eventID = EventTriggerType.PointerExit;
-        entryDownR.callback.AddListener(
+        EventTrigger.Entry entryExit = new EventTrigger.Entry();
+        entryExit.eventID = EventTriggerType.PointerExit;
+        entryExit.callback.AddListener(
             (data) => { this.CursorExit((PointerEventData)data); });
 
 		EventTrigger.Entry entryDrag = new EventTrigger.Entry ();
@@ -43,8 +43,8 @@ public class TileButton : MonoBehaviour {
 			(data) => { this.ButtonDragged((PointerEventData)data) ;});
 
         trigger.triggers.Add(entryDownL);
-        trigger.triggers.Add(entryOnl);
-        trigger.triggers.Add(entryDownR);
+        trigger.triggers.Add(entryEnter);
+        trigger.triggers.Add(entryExit);
 		trigger.triggers.Add(entryDrag);
     }
 

@@ -177,8 +177,8 @@ public class ToolControl : MonoBehaviour
 		Animation toolAnim = toolHighlightAnim.GetComponent<Animation> ();
 		toolAnim.Stop ();
 
-		Image toolImage = toolHighlightAnim.GetComponent<Image> ();
-		toolImage.enabled = false;
+		Image highlightImage = toolHighlightAnim.GetComponent<Image> ();
+		highlightImage.enabled = false;
 	}
 
 	// Update is called once per frame
