@@ -15,8 +15,6 @@ namespace UnityEngine {
 
 	public class AudioClip : Object {
 		public float length { get; internal set; }
-		/// A clip of the given length in seconds (the host's and the tests' placeholders).
-		public static AudioClip Create (string name, float length) { return new AudioClip { name = name, length = length }; }
 	}
 
 	public class Texture : Object {

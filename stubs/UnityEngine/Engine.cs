@@ -1,6 +1,5 @@
 // Stand-in for Unity: time, input, screen, application, logging and the yield instructions.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine {
 

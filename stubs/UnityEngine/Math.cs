@@ -189,9 +189,9 @@ namespace UnityEngine {
 			return d >= 360.0 ? 0f : (float)d;
 		}
 
-		// Rotation b, then rotation a.
 		public static Quaternion Inverse (Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 
+		// Rotation b, then rotation a.
 		public static Quaternion operator * (Quaternion a, Quaternion b) {
 			return new Quaternion(
 				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,

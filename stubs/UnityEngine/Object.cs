@@ -18,11 +18,6 @@ namespace UnityEngine {
 	[AttributeUsage(AttributeTargets.Class)]
 	public class ExecuteInEditMode : Attribute {}
 
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public class RequireComponent : Attribute {
-		public RequireComponent (Type type) {}
-	}
-
 	[Flags]
 	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
@@ -58,8 +53,6 @@ namespace UnityEngine {
 			if (IsNull(obj)) return;
 			World.DestroyNow(obj);
 		}
-		[Obsolete("use Destroy")]
-		public static void DestroyObject (Object obj, float t = 0f) { Destroy(obj, t); }
 
 		public static void DontDestroyOnLoad (Object target) {
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;

@@ -63,7 +63,7 @@ namespace UnityEngine {
 			Time.Advance(dt);
 			RunStarts();
 			// Only components started above get Update and LateUpdate this frame, so one list serves both.
-			List<Component> started = Behaviours(c => c.updateOrder).Where(c => c.started).ToList();
+			List<Component> started = Components(c => c.updateOrder).Where(c => c.started).ToList();
 			foreach (Component c in started) {
 				if (Live(c)) Call(c, "Update");
 			}
@@ -77,7 +77,7 @@ namespace UnityEngine {
 		}
 
 		/// Every component, in creation order or in the given order.
-		static List<Component> Behaviours (Func<Component, long> order = null) {
+		static List<Component> Components (Func<Component, long> order = null) {
 			return objects.Where(g => !g.destroyed).SelectMany(g => g.components).OrderBy(order ?? (c => c.order)).ToList();
 		}
 
@@ -88,7 +88,7 @@ namespace UnityEngine {
 
 		static void RunStarts () {
 			while (true) {
-				List<Component> pending = Behaviours().Where(c => !c.started && c.awoken && Live(c)).ToList();
+				List<Component> pending = Components().Where(c => !c.started && c.awoken && Live(c)).ToList();
 				if (pending.Count == 0) return;
 				foreach (Component c in pending) {
 					if (c.started || !Live(c)) continue;
@@ -419,14 +419,14 @@ namespace UnityEngine {
 
 		static void CopyFields (Component from, Component to, Dictionary<object, object> map) {
 			foreach (FieldInfo f in CopiedFields(from.GetType())) {
-				object value = CopyValue(f.GetValue(from), map, f.FieldType);
+				object value = CopyValue(f.GetValue(from), map);
 				if (value != Skip) f.SetValue(to, value);
 			}
 		}
 
 		static readonly object Skip = new object();
 
-		static object CopyValue (object value, Dictionary<object, object> map, Type declared) {
+		static object CopyValue (object value, Dictionary<object, object> map) {
 			if (value == null) return null;
 			if (value is Object o) return map.TryGetValue(o, out object mapped) ? mapped : o;
 			Type type = value.GetType();
@@ -434,19 +434,19 @@ namespace UnityEngine {
 			if (value is Delegate d) return RemapDelegate(d, map);
 			if (value is Array array) {
 				Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
-				for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map, null), i);
+				for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map), i);
 				return copy;
 			}
 			if (value is IList list && type.IsGenericType) {
 				IList copy = (IList)Activator.CreateInstance(type);
-				foreach (object item in list) copy.Add(CopyValue(item, map, null));
+				foreach (object item in list) copy.Add(CopyValue(item, map));
 				return copy;
 			}
 			if (type.IsSerializable || type.Assembly == typeof(World).Assembly) {
 				object copy = value.MemberwiseCloneObject();
 				for (Type t = type; t != null && t != typeof(object); t = t.BaseType) {
 					foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-						if (!f.IsInitOnly) f.SetValue(copy, CopyValue(f.GetValue(value), map, f.FieldType));
+						if (!f.IsInitOnly) f.SetValue(copy, CopyValue(f.GetValue(value), map));
 					}
 				}
 				return copy;
