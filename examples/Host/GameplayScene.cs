@@ -6,7 +6,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using BrateLor.ParticleSystems.Demos;
 using DigitalRuby.LightningBolt;
 
 public static partial class Scenes {
@@ -73,7 +72,6 @@ public static partial class Scenes {
 
 		GameObject elements = Child(board, "ElementPanel");
 		Anim(elements, "GameplayEndingElement");
-		string[] elementNames = { "Fruit", "Flower", "Elixir", "Stone", "Silk" };
 		for (int i = 0; i < 5; i++) {
 			GameObject e = Child(elements, "Elemen" + i);
 			Anim(e, "ElementFlashing");

@@ -80,8 +80,6 @@ public static partial class Scenes {
 
 	public static TextAsset Asset (string path) { return Resources.Load<TextAsset>(path); }
 
-	public static AudioClip Sound (string name, float length = 0.5f) { return AudioClip.Create(name, length); }
-
 	public static Sprite Blank (string name = "Blank") { return Sprite.Create(name); }
 
 	/// A Text on a new child, as the scene's UI holds it.

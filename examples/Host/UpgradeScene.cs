@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public static partial class Scenes {
 
-	static readonly string[] upgradeElementNames = { "Fruit", "Flower", "Elixir", "Stone", "Silk" };
+	static readonly string[] elementNames = { "Fruit", "Flower", "Elixir", "Stone", "Silk" };
 
 	static AudioClip UpgradeSound () { return Resources.Load<AudioClip>("Sounds/Blank"); }
 
@@ -42,11 +42,11 @@ public static partial class Scenes {
 		Label(detail, "Cost", "Cost");
 		GameObject cost = Child(detail, "CostElements");
 		for (int i = 0; i < 5; i++) {
-			GameObject o = Child(owned, upgradeElementNames[i]);
-			Label(o, "Element", upgradeElementNames[i]);
+			GameObject o = Child(owned, elementNames[i]);
+			Label(o, "Element", elementNames[i]);
 			Label(o, "Count");
-			GameObject c = Child(cost, upgradeElementNames[i]);
-			Label(c, "Element", upgradeElementNames[i]);
+			GameObject c = Child(cost, elementNames[i]);
+			Label(c, "Element", elementNames[i]);
 			Anim(Label(c, "Count").gameObject, "NotEnoughElementRedBlink");
 		}
 		Label(detail, "CostNoText", "Not enough elements");

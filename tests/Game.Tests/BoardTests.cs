@@ -321,7 +321,7 @@ public class BoardTests : GameTest {
 		Assert.Equal(5, Manager.stageIndex);
 		Assert.True(GameObject.Find("CompleteWindow").transform.Find("Star").GetComponentsInChildren<Text>().Length == 3);
 		Run("click CompleteOK", "key F4");
-		Assert.Equal("Upgrade", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+		Assert.Equal("Upgrade", SceneManager.GetActiveScene().name);
 		Assert.All(Manager.elements, e => Assert.True(e >= 9999));
 	}
 

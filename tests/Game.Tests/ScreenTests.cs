@@ -1,7 +1,6 @@
 // The screen helpers, placed by ScreenHelpers.cs, through the host's scenes.
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
