@@ -27,11 +27,7 @@ public class BoardTests : GameTest {
 		Manager.stageIndex = 4;
 		Manager.stageText = level;
 		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
-		Wait(3f);
-	}
-
-	static void Wait (float seconds) {
-		for (float t = 0f; t < seconds - 0.0001f; t += Host.FrameTime) Host.Frame();
+		Host.Wait(3f);
 	}
 
 	/// Steps frames for up to the given time until the condition holds.
@@ -43,19 +39,10 @@ public class BoardTests : GameTest {
 		return condition();
 	}
 
-	static BoardLogic Logic { get { return BoardLogic.Instance; } }
-
 	/// The countdown shown by the timer's wave (it falls with the time left).
 	static float Clock () { return ((RectTransform)GameObject.Find("StageTimer").transform.Find("Wave")).anchoredPosition3D.y; }
 
 	static bool Shown (string path) { return GameObject.Find("Board").transform.Find(path).gameObject.activeSelf; }
-
-	static string Text (string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-
-	void Settle () {
-		for (int i = 0; i < 300 && !Logic.AllowShuffle(); i++) Host.Frame();
-		Wait(0.5f);
-	}
 
 	/// Clicks the first pair of neighbours that makes a line, from the bottom row up.
 	bool Swap () {
@@ -105,7 +92,7 @@ public class BoardTests : GameTest {
 			string bubble = BubbleCell();
 			if (bubble != null && popped == null) {
 				Run("click Button" + bubble);
-				Wait(0.5f);
+				Host.Wait(0.5f);
 				Assert.False(Chip(bubble).transform.Find("Bubble").gameObject.activeSelf);
 				Assert.True(Chip(bubble).GetComponent<SpriteRenderer>().enabled);
 				popped = bubble;
@@ -121,7 +108,7 @@ public class BoardTests : GameTest {
 		int tiles = Count("Tiles");
 		Assert.True(tiles < 36);
 		Assert.Equal(tiles.ToString(), Text("Goal0/Text"));
-		Wait(4f);
+		Host.Wait(4f);
 		Assert.Equal((36 - tiles).ToString(), Text("Elemen3/Count"));
 
 		// With no tile goal open, a lost tile layer fades out and goes.
@@ -159,7 +146,7 @@ public class BoardTests : GameTest {
 		Play(Level("0,1,2,3", "0,1", "99,99", extra: "\n[SPIDER]3:1:1:3").Replace("[MAXMANA]60", "[MAXMANA]3"), relaxed: true);
 		Swap();
 		Settle();
-		for (int i = 0; i < 60 && WebCell() == null; i++) Wait(0.5f);
+		for (int i = 0; i < 60 && WebCell() == null; i++) Host.Wait(0.5f);
 		string web = WebCell();
 		Assert.NotNull(web);
 		Run("click Button" + web);
@@ -186,7 +173,7 @@ public class BoardTests : GameTest {
 		Transform spider = onBoard.First();
 		int silk = int.Parse(Text("Elemen4/Count"));
 		Run("click Tool8");
-		Wait(4f);
+		Host.Wait(4f);
 		Assert.True(spider == null);
 		Assert.Equal((silk + 1).ToString(), Text("Elemen4/Count"));
 		Assert.Contains("All Shuffled is Finished", Out.ToString());
@@ -197,9 +184,9 @@ public class BoardTests : GameTest {
 			.GetField("OnBoardSpider", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
 			.GetValue(Object.FindObjectOfType<SpiderGenerator>());
 		Run("send SpiderGenerator TriggerSpiders");
-		Wait(1f);
+		Host.Wait(1f);
 		Run("send SpiderGenerator TriggerSpiders");
-		Wait(8f);
+		Host.Wait(8f);
 		Assert.Equal(2, generated.Count);
 		Assert.Equal(2, generated.Distinct().Count());
 	}
@@ -229,7 +216,7 @@ public class BoardTests : GameTest {
 		Assert.Null(GameObject.Find("ToolCursor"));
 		// A line at once: its new chips fall in while (0,0) is still being erased, and leave it alone.
 		Swap();
-		Wait(1f);
+		Host.Wait(1f);
 		Settle();
 		Assert.Equal(36, Count("Chips"));
 		Assert.Contains("Reporting Erase (0.0, 0.0)", Out.ToString());
@@ -242,7 +229,7 @@ public class BoardTests : GameTest {
 		Run("click Tool7");
 		Assert.Equal("toolOff7", ToolSprite(7));
 		Assert.Equal(5, Count("Missiles"));
-		Wait(3f);
+		Host.Wait(3f);
 		Assert.Equal(0, Count("Missiles"));
 
 		for (int i = 0; i < 10 && ToolSprite(0) == "toolOff0"; i++) {
@@ -254,7 +241,7 @@ public class BoardTests : GameTest {
 
 		ManaBarControl bar = Object.FindObjectOfType<ManaBarControl>();
 		Object.FindObjectOfType<BoardVisualizer>().UpdateEnergy(0.123f);
-		Wait(3f);
+		Host.Wait(3f);
 		Assert.False(bar.enabled);
 		Assert.Equal(55f - 0.123f * 110f, bar.imgRect.anchoredPosition.y, 3);
 	}
@@ -263,28 +250,28 @@ public class BoardTests : GameTest {
 	public void SpacePausesEscapeOpensMenuResumeAndMainMenu () {
 		Play(Level("0,1,2", "0", "99"));
 		float clock = Clock();
-		Wait(2f);
+		Host.Wait(2f);
 		Assert.True(Clock() < clock);
 
 		Run("key Space");
 		Assert.True(Shown("Pause"));
 		clock = Clock();
-		Wait(3f);
+		Host.Wait(3f);
 		Assert.Equal(clock, Clock());
 		Run("key Space");
 		Assert.False(Shown("Pause"));
-		Wait(2f);
+		Host.Wait(2f);
 		Assert.True(Clock() < clock);
 
 		Run("key Escape");
 		GameObject hider = Object.FindObjectOfType<MenuControl>().Hider.gameObject;
 		Assert.True(hider.activeSelf);
 		clock = Clock();
-		Wait(3f);
+		Host.Wait(3f);
 		Assert.Equal(clock, Clock());
 		Run("click Resume");
 		Assert.False(hider.activeSelf);
-		Wait(2f);
+		Host.Wait(2f);
 		Assert.True(Clock() < clock);
 		Run("key Space");
 		Assert.True(Shown("Pause"));
@@ -317,7 +304,7 @@ public class BoardTests : GameTest {
 		Run("key F2");
 		Assert.NotNull(GameObject.Find("Goal0/Done"));
 		Assert.NotNull(GameObject.Find("Goal1/Done"));
-		Wait(6f);
+		Host.Wait(6f);
 		Assert.Equal(5, Manager.stageIndex);
 		Assert.True(GameObject.Find("CompleteWindow").transform.Find("Star").GetComponentsInChildren<Text>().Length == 3);
 		Run("click CompleteOK", "key F4");
@@ -333,22 +320,22 @@ public class BoardTests : GameTest {
 		Assert.Equal("Chapter 1", Text("TitledHint(Clone)/TitleText"));
 		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
 		float clock = Clock();
-		Wait(2f);
+		Host.Wait(2f);
 		Assert.Equal(clock, Clock());
 		Run("click HintOK");
-		Wait(1f);
+		Host.Wait(1f);
 		Assert.Null(GameObject.Find("TitledHint(Clone)"));
 		Assert.Equal("Bring the elixir to the bottom.", Text("TooltipHint(Clone)/ContentText"));
 		Run("click TooltipOK");
 		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
 		Swap();
-		Wait(8f);
+		Host.Wait(8f);
 		Assert.True(Manager.LoadPlayerData("TESTER"));
 		Assert.Contains(0, Manager.displayedHint);
 		Assert.Contains(14, Manager.displayedHint);
 
 		GameObject.Find("SceneChanger").GetComponent<SceneChanger>().ChangeToGameplayScene();
-		Wait(3f);
+		Host.Wait(3f);
 		Assert.Null(GameObject.Find("TitledHint(Clone)"));
 		Assert.Null(GameObject.Find("TooltipHint(Clone)"));
 

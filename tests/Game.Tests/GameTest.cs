@@ -42,6 +42,16 @@ public abstract class GameTest : IDisposable {
 
 	protected void Run (params string[] lines) { foreach (string l in lines) Host.Execute(l); }
 
+	protected static BoardLogic Logic { get { return BoardLogic.Instance; } }
+
+	protected static string Text (string path) { return GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text; }
+
+	/// Lets the board come to rest (no chip moving), then half a second more.
+	protected void Settle () {
+		for (int i = 0; i < 300 && !Logic.AllowShuffle(); i++) Host.Frame();
+		Run("wait 0.5");
+	}
+
 	public void Dispose () {
 		Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
 		Assert.Empty(World.Errors);

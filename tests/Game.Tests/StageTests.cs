@@ -21,10 +21,6 @@ public class StageTests : GameTest {
 		Run("wait 4");
 	}
 
-	static BoardLogic Logic { get { return BoardLogic.Instance; } }
-
-	static string Text (string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-
 	/// The chip shown on each cell, read from the chip objects' sprites ("chip3" is chip 3).
 	static int[,] Grid () {
 		int[,] grid = new int[6, 6];
@@ -68,11 +64,6 @@ public class StageTests : GameTest {
 			}
 		}
 		Assert.Fail("no swap found");
-	}
-
-	void Settle () {
-		for (int i = 0; i < 300 && !Logic.AllowShuffle(); i++) Host.Frame();
-		Run("wait 0.5");
 	}
 
 	[Fact]

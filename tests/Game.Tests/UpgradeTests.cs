@@ -19,8 +19,6 @@ public class UpgradeTests : GameTest {
 		Host.Frame();
 	}
 
-	static string Text (string path) { return GameObject.Find(path).GetComponent<Text>().text; }
-
 	GameData Saved () {
 		using (var fs = File.OpenRead(Path.Combine(SaveDir, "TOM.sav")))
 			return (GameData)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(fs);
